@@ -71,7 +71,7 @@ namespace PririRix.TwoForTwo
             switch (type)
             {
                 case ChallengesTypeVerification.MatchDot:
-                    if (CurrentChallenge.Type == ChallengeType.ConnectXDots ||
+                    if (CurrentChallenge.Type == ChallengeType.ReachNumberX ||
                         CurrentChallenge.Type == ChallengeType.ReachNumberXInYMoves ||
                         CurrentChallenge.Type == ChallengeType.ReachNumberXInLessThanYSeconds)
                     {

@@ -783,7 +783,7 @@ namespace PririRix.TwoForTwo
         /// An in-game trade in which coins are spent for an item. The item's name also forms the
         /// transaction name, for example "Buying Hammer".
         /// </summary>
-        public void TrackSpentCoins(ResourceManager rm, int amoutCoins, string receiveItemName, string receiveItemType, int receiveItemAmount)
+        public void TrackSpentCoins(ResourceManager rm, int amoutCoins, string receiveItemName, string receiveItemType, int receiveItemAmount = 1)
         {
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"userXP",rm.BestScores[rm.CurrentGameMode.ToString()]},

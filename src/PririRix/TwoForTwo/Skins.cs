@@ -96,7 +96,69 @@ namespace PririRix.TwoForTwo
         [SerializeField]
         public string objectName = "Container of game skins";
 
+        // Skins 3 to 8 are sold in the store; every other skin is owned from the start.
+        private const int FirstStoreSkinId = 3;
+        private const int LastStoreSkinId = 8;
+        private const string KeyCurrentSkinId = "SKIN_CURRENT_ID";
+        private const string KeyBoughtSkin = "SKIN_BOUGHT_";
+        private const string KeyUsedSkin = "SKIN_USED_";
+
         public int Count { get { return data.Length; } }
+
+        /// <summary>
+        /// The look of the interface tiles, whatever skin the board uses.
+        /// </summary>
+        public Skin DefaultSkin { get { return GetSkinById(0); } }
+
+        public Skin CurrentSkin { get { return GetSkinById(CurrentSkinId); } }
+
+        /// <summary>
+        /// Saved at once; choosing a skin also marks it as used, which hides its "new" sticker.
+        /// </summary>
+        public int CurrentSkinId
+        {
+            get { return PlayerPrefs.GetInt(KeyCurrentSkinId, 0); }
+            set
+            {
+                PlayerPrefs.SetInt(KeyCurrentSkinId, value);
+                PlayerPrefs.SetInt(KeyUsedSkin + value, 1);
+            }
+        }
+
+        public bool IsBuySkin(int id)
+        {
+            return id < FirstStoreSkinId || id > LastStoreSkinId || PlayerPrefs.GetInt(KeyBoughtSkin + id, 0) == 1;
+        }
+
+        public bool IsAlreadyUsedSkin(int id)
+        {
+            return PlayerPrefs.GetInt(KeyUsedSkin + id, 0) == 1;
+        }
+
+        public bool IsBuyAllSkins()
+        {
+            for (int id = FirstStoreSkinId; id <= LastStoreSkinId; id++)
+            {
+                if (!IsBuySkin(id))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public void BuySkin(int id)
+        {
+            PlayerPrefs.SetInt(KeyBoughtSkin + id, 1);
+        }
+
+        public void BuyAllSkins()
+        {
+            for (int id = FirstStoreSkinId; id <= LastStoreSkinId; id++)
+            {
+                BuySkin(id);
+            }
+        }
 
         public Skin GetSkinById(int id)
         {

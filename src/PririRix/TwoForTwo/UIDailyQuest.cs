@@ -134,9 +134,9 @@ namespace PririRix.TwoForTwo
             {
                 letters = new List<UILetter>();
             }
-            // Both the waiting and reward states show the word; any other state shows the
+            // Both the in-progress and reward states show the word; any other state shows the
             // countdown panel.
-            if (rm.DailyQuest.State == DailyQuestState.WaitQuest || rm.DailyQuest.State == DailyQuestState.Reward)
+            if (rm.DailyQuest.State == DailyQuestState.InProgress || rm.DailyQuest.State == DailyQuestState.Reward)
             {
                 existWordPanel.gameObject.SetActive(true);
                 wordNotAvailablePanel.gameObject.SetActive(false);

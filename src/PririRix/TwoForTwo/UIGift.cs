@@ -74,7 +74,7 @@ namespace PririRix.TwoForTwo
 
         public void ClickOk()
         {
-            if(game.GetGameState().state == Assets.Scripts.Synonia.State.Gift)
+            if(game.GetGameState().state == State.Gift)
             {
                 // Consuming the gift is delayed 0.5 s while the collect animation starts.
                 DOVirtual.DelayedCall(0.5f, rm.Gift.Use);

@@ -63,6 +63,7 @@ namespace PririRix.TwoForTwo
 
 			ResourceManager_OnChangeIsNoAds(ResourceManager.Instance.IsNoAds);
 			LangManager.Instance.OnChangeLanguage += LanguageManager_OnChangeLanguage;
+			purchaser.OnRestorePurchasesComplete += IAP_OnRestorePurchasesComplete;
 
 			// Stop any earlier polling loop so that enabling twice never runs two loops.
 			if (coroutineUpdateGPGBtn != null)
@@ -78,6 +79,7 @@ namespace PririRix.TwoForTwo
 		/// </summary>
 		private void OnDisable()
 		{
+			purchaser.OnRestorePurchasesComplete -= IAP_OnRestorePurchasesComplete;
 			if(soundManager != null)
 			{
 				soundManager.OnChangeEnabledSound -= SoundManager_OnChangeEnabledSound;

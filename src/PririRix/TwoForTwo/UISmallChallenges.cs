@@ -129,7 +129,7 @@ namespace PririRix.TwoForTwo
         {
             Challenge current = ResourceManager.Instance.Challenges.CurrentChallenge;
 
-            if (current.Type == ChallengeType.ReachBlackForsNumberX
+            if (current.Type == ChallengeType.ReachNumberX
                 || current.Type == ChallengeType.ReachNumberXInYMoves
                 || current.Type == ChallengeType.ReachNumberXInLessThanYSeconds
                 || current.Type == ChallengeType.MoveDownNumberX

@@ -175,7 +175,7 @@ namespace PririRix.TwoForTwo
 			// scale. The state is checked again because it may have changed during the wait.
 			DOVirtual.DelayedCall(2.5f, () =>
 			{
-				if (game.GetGameState().state == State.Playing)
+				if (game.GetGameState().state == State.Play)
 				{
 					game.SetGameState(new StateEntity(State.Missions));
 				}
@@ -186,7 +186,7 @@ namespace PririRix.TwoForTwo
 		{
 			if (game.IsGameOver)
 			{
-				if (game.GetGameState().state == State.Playing)
+				if (game.GetGameState().state == State.Play)
 				{
 					sound.PlaySound("UINegativeClick");
 					return;

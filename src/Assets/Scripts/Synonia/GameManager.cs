@@ -515,7 +515,7 @@ namespace Assets.Scripts.Synonia
                     this.rm.Challenges.CurrentChallenge.Type == ChallengeType.JamBoardInLessThanXSeconds)
                 {
                     this.isGameOver = true;
-                    this.rm.Challenges.VerificationFinish(ChallengesTypeVerification.JamBoard);
+                    this.rm.Challenges.VerificationFinish(ChallengesTypeVerification.JamBoard, 0);
                     return;
                 }
             }

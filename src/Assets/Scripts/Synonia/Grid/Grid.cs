@@ -164,7 +164,7 @@ namespace Assets.Scripts.Synonia.Grid
             // Daily-quest letters are only placed outside the timed and challenge modes.
             if (rm.CurrentGameMode != GameMode.sec60 && rm.CurrentGameMode != GameMode.sec120 && rm.CurrentGameMode != GameMode.challenges)
             {
-                if (isNeedGenerateLetter && rm.DailyQuest.State == DailyQuestState.Started)
+                if (isNeedGenerateLetter && rm.DailyQuest.State == DailyQuestState.InProgress)
                 {
                     // With the default SpawnRateLetters of 80, each eligible new tile has a 1 in
                     // 80 chance to carry the quest letter.

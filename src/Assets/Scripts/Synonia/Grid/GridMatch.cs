@@ -62,9 +62,9 @@ namespace Assets.Scripts.Synonia.Grid
                 ResourceManager.Instance.Challenges.VerificationFinish(ChallengesTypeVerification.MatchDot, nextNumber, takenGridItems, GetComponent<Grid>());
             }
 
-            // Id -1 means no current mission. In Classical, a merge reaching 128 or more generates
+            // Id -1 means no current mission. In 5x5, a merge reaching 128 or more generates
             // a new mission.
-            if (ResourceManager.Instance.CurrentGameMode == GameMode.Classical && ResourceManager.Instance.Mission.CurrentMission.Id == -1 && nextNumber >= 128)
+            if (ResourceManager.Instance.CurrentGameMode == GameMode.m5x5 && ResourceManager.Instance.Mission.CurrentMission.Id == -1 && nextNumber >= 128)
             {
                 ResourceManager.Instance.Mission.GenerateNewMission(MissionsManager.UnlockType.Linear);
             }
@@ -108,7 +108,7 @@ namespace Assets.Scripts.Synonia.Grid
             GetComponent<IGridEvents>().CheckAllItemsInColumnsHaveGround(_needToChelColumns);
             GetComponent<IGridEvents>().ItemMatchComplete(_needToChelColumns);
 
-            if (ResourceManager.Instance.CurrentGameMode == GameMode.Classical || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4)
+            if (ResourceManager.Instance.CurrentGameMode == GameMode.m5x5 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4)
             {
                 // The burst, sound and event fire only when nextNumber beats the highest tile
                 // reached so far in this mode.
