@@ -28,12 +28,13 @@ namespace DG.Tweening
         }
     }
 
+    // Like the library, a control call on a tween that was never built (null) does nothing.
     public static class TweenExtensions
     {
         // Jumps to the end values and fires OnComplete; a tween that loops forever is left as is.
         public static void Complete(this Tween t)
         {
-            if (!t.Killed && t.Parent == null && t.Loops >= 0)
+            if (t != null && !t.Killed && t.Parent == null && t.Loops >= 0)
             {
                 t.Goto(t.FullDuration);
             }
@@ -42,30 +43,36 @@ namespace DG.Tweening
         // True from creation (also during the delay) until paused, killed or completed.
         public static bool IsPlaying(this Tween t)
         {
-            return !t.Killed && !t.Paused;
+            return t != null && !t.Killed && !t.Paused;
         }
 
         public static void Kill(this Tween t, bool complete = false)
         {
-            t.Kill(complete);
+            t?.Kill(complete);
         }
 
         public static T Pause<T>(this T t) where T : Tween
         {
-            t.Paused = true;
+            if (t != null)
+            {
+                t.Paused = true;
+            }
             return t;
         }
 
         public static T Play<T>(this T t) where T : Tween
         {
-            t.Paused = false;
+            if (t != null)
+            {
+                t.Paused = false;
+            }
             return t;
         }
 
         // Back to the start values, delay included, and playing.
         public static void Restart(this Tween t)
         {
-            t.Restart();
+            t?.Restart();
         }
     }
 

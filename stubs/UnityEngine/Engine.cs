@@ -52,6 +52,9 @@ namespace UnityEngine
             PlayerPrefs.Load();
             DG.Tweening.TweenEngine.Reset();
             TrashMan.ResetPools();
+            TabTale.Plugins.PSDK.PSDKMgr.Reset();
+            Social.Reset();
+            UnityEngine.Purchasing.StoreController.Reset();
         }
 
         public static void Quit()
