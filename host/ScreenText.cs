@@ -28,8 +28,11 @@ namespace Host
                 text.AppendLine("logo: " + string.Join(" | ", Texts(scene.Logo)));
             }
 
+            // The menu screens (windows, not popups) cover the board.
+            bool covered = false;
             foreach (UIWindow window in scene.Canvas.GetComponentsInChildren<UIWindow>(false))
             {
+                covered |= !(window is UIPopup);
                 List<string> texts = Texts(window.gameObject);
                 text.Append(window is UIPopup ? "popup " : "window ").Append(window.GetType().Name);
                 text.AppendLine(texts.Count > 0 ? ": " + string.Join(" | ", texts) : string.Empty);
@@ -40,7 +43,7 @@ namespace Host
             }
 
             BoardGrid board = ActiveBoard(scene);
-            if (board != null)
+            if (board != null && !covered)
             {
                 GridItem[,] items = board.GridItems;
                 text.AppendLine("board " + items.GetLength(0) + "x" + items.GetLength(1) + ":");

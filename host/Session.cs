@@ -20,6 +20,7 @@ namespace Host
         public const float FrameTime = 1f / 30f;
 
         private readonly string saveFolder;
+        private readonly StringWriter launchOutput = new StringWriter();
         private int seed;
 
         public Session(string saveFolder, int seed)
@@ -63,13 +64,43 @@ namespace Host
             }
 
             StringWriter output = new StringWriter();
+            Capture(output, () =>
+            {
+                TakeLaunchOutput(output);
+                Execute(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), output);
+            });
+            TakeLaunchOutput(output);
+            return output.ToString();
+        }
+
+        private void Launch()
+        {
+            Directory.CreateDirectory(saveFolder);
+            // What the launch prints comes out with the next command's output.
+            Capture(launchOutput, () =>
+            {
+                Engine.Reset(saveFolder, seed);
+                Scene = Scene.Build();
+                Scene.Activate();
+            });
+        }
+
+        private void TakeLaunchOutput(StringWriter output)
+        {
+            output.Write(launchOutput.ToString());
+            launchOutput.GetStringBuilder().Clear();
+        }
+
+        private static void Capture(StringWriter output, Action action)
+        {
             TextWriter previousOut = Engine.Out;
             TextWriter previousLog = Engine.Log;
             Engine.Out = output;
-            Engine.Log = new ErrorLog(output, previousLog);
+            // Nested (a restart inside a command), the chatter still goes to the caller's log only.
+            Engine.Log = new ErrorLog(output, previousLog is ErrorLog outer ? outer.Rest : previousLog);
             try
             {
-                Execute(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), output);
+                action();
             }
             catch (Exception e)
             {
@@ -81,15 +112,6 @@ namespace Host
                 Engine.Out = previousOut;
                 Engine.Log = previousLog;
             }
-            return output.ToString();
-        }
-
-        private void Launch()
-        {
-            Directory.CreateDirectory(saveFolder);
-            Engine.Reset(saveFolder, seed);
-            Scene = Scene.Build();
-            Scene.Activate();
         }
 
         private void Execute(string[] words, TextWriter output)
@@ -153,15 +175,27 @@ namespace Host
         /// </summary>
         private void Touch(string[] cells, TextWriter output)
         {
+            // Read them all first, so a mistyped cell never leaves the pointer held down.
+            int[][] points = cells.Select(c => c.Split(',').Select(n => int.Parse(n, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            if (points.Any(p => p.Length != 2))
+            {
+                output.WriteLine("error: cells are written column,row");
+                return;
+            }
             BoardGrid board = ScreenText.ActiveBoard(Scene);
             if (board == null || cells.Length == 0)
             {
                 output.WriteLine("error: no board to touch");
                 return;
             }
+            // A board that has just been dealt is still dropping its tiles in.
+            for (int i = 0; i < 90 && Busy(board); i++)
+            {
+                Engine.Step(FrameTime);
+            }
             for (int i = 0; i < cells.Length; i++)
             {
-                GridItem item = TileAt(board, cells[i]);
+                GridItem item = TileAt(board, points[i][0], points[i][1]);
                 if (item == null)
                 {
                     output.WriteLine("error: no tile at " + cells[i]);
@@ -185,11 +219,8 @@ namespace Host
             Settle(board);
         }
 
-        private static GridItem TileAt(BoardGrid board, string cell)
+        private static GridItem TileAt(BoardGrid board, int column, int row)
         {
-            string[] parts = cell.Split(',');
-            int column = int.Parse(parts[0], CultureInfo.InvariantCulture);
-            int row = int.Parse(parts[1], CultureInfo.InvariantCulture);
             GridItem[,] items = board.GridItems;
             if (items == null || column < 0 || row < 0 || column >= items.GetLength(0) || row >= items.GetLength(1))
             {
@@ -205,6 +236,8 @@ namespace Host
         private void Settle(BoardGrid board)
         {
             Wait(1f);
+            // The last lesson's move hands over to the game's board, which is then being dealt.
+            board = ScreenText.ActiveBoard(Scene) ?? board;
             for (int i = 0; i < 90 && Busy(board); i++)
             {
                 Engine.Step(FrameTime);
@@ -262,6 +295,10 @@ namespace Host
                 return;
             }
 
+            if (!instance.isActiveAndEnabled)
+            {
+                output.WriteLine("note: " + className + " is not on screen");
+            }
             string[] values = args.Skip(1).ToArray();
             FieldInfo field = FindField(type, member);
             if (field != null && field.GetValue(instance) is Button button)
@@ -397,13 +434,14 @@ namespace Host
         private class ErrorLog : TextWriter
         {
             private readonly TextWriter output;
-            private readonly TextWriter rest;
 
             public ErrorLog(TextWriter output, TextWriter rest)
             {
                 this.output = output;
-                this.rest = rest;
+                Rest = rest;
             }
+
+            public TextWriter Rest { get; }
 
             public override System.Text.Encoding Encoding => System.Text.Encoding.UTF8;
 
@@ -414,7 +452,7 @@ namespace Host
                     string[] lines = value.Split('\n');
                     output.WriteLine(string.Join(Environment.NewLine, lines.Take(2).Select(l => l.TrimEnd())));
                 }
-                rest?.WriteLine(value);
+                Rest?.WriteLine(value);
             }
         }
     }

@@ -1,0 +1,527 @@
+using System;
+using System.Linq;
+using Assets.Scripts.Synonia;
+using Host;
+using PririRix.TwoForTwo;
+using TabTale.Plugins.PSDK;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One short run of each job of the game (jobs.md §1), started where the player starts it.
+    /// </summary>
+    public class JobTests : GameTest
+    {
+        // No equal neighbours anywhere, so the first tap ends the game.
+        private const string Jammed = "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2";
+
+        [Fact]
+        public void J01_LaunchShowsTheLogoThenOffersTheSavedBoard()
+        {
+            string launch = Launch(new System.Collections.Generic.Dictionary<string, object>
+            {
+                { "START_COUNT", 1 }, { "GRID_STATES_ALREADY_UPGRADE", 1 }, { "m5x5_state0", BoardJson(Jammed) },
+                { "GIFT_USE_TIME", Helpers.GetCurrentUnixTimestamp() }
+            });
+
+            Assert.Contains("ad interstitial sessionStart", launch);
+            Assert.Contains("popup UILoaderGridPopup", Screen());
+            Assert.Equal(State.LoaderGrid, Now);
+            Assert.Equal(Jammed, Numbers());
+            Assert.Equal(2, Rm.StartCount);
+        }
+
+        [Fact]
+        public void J02_FirstLaunchTeachesOnTheLessonBoardThenStartsAGame()
+        {
+            Launch();
+            Assert.StartsWith("state: Tutorial", Screen());
+            Assert.Contains("board 3x3", Screen());
+
+            Run("touch 0,0 0,1");
+            Run("touch 0,0 1,0");
+            Run("wait 2");
+
+            Assert.Equal(State.Play, Now);
+            Assert.Contains("board 5x5", Screen());
+            Assert.Equal(1, Rm.StartCount);
+        }
+
+        [Fact]
+        public void J03_TwoEqualNeighboursMergeIntoTheirSum()
+        {
+            NewClassicGame();
+            Assert.Equal(2, Cell(0, 0));
+            Assert.Equal(2, Cell(1, 0));
+
+            Run("touch 0,0 1,0");
+
+            Assert.Equal(4, Cell(1, 0));
+            Assert.Equal(4, Rm.CurrentScore);
+            Assert.Contains("score: 4", Screen());
+        }
+
+        [Fact]
+        public void J04_AGameModeIsPickedFromTheModesWindow()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickGameModes");
+            Assert.Contains("window UIGameModes", Screen());
+
+            Run("press UIGameModeCell[m4x4].Select");
+            Settle();
+
+            Assert.Equal(State.Play, Now);
+            Assert.Equal(GameMode.m4x4, Rm.CurrentGameMode);
+            Assert.Contains("board 4x4", Screen());
+        }
+
+        [Fact]
+        public void J05_ABoardSurvivesARestartAndIsOfferedByTheLoader()
+        {
+            NewClassicGame();
+            Run("touch " + Pair());
+            string before = Numbers();
+            int score = Rm.CurrentScore;
+
+            Run("restart");
+            Assert.Contains("popup UILoaderGridPopup", Screen());
+            Run("press UILoaderGridPopup.Continue");
+
+            Assert.Equal(State.Play, Now);
+            Assert.Equal(before, Numbers());
+            Assert.Equal(score, Rm.CurrentScore);
+        }
+
+        [Fact]
+        public void J06_AJammedBoardEndsTheGame()
+        {
+            ContinueBoard(Jammed);
+            Run("tap 2,2");
+            Run("wait 3");
+            Run("press UIRevive.OnCloseButtonClicked");
+            Run("press UINoMoreMovesPopup.ClickNewGame");
+
+            Assert.Contains("popup UIGameOver", Screen());
+            Assert.True(Manager.IsGameOver);
+            Assert.True(GameEnvironmentManager.IsFinishedEnviroment(GameMode.m5x5));
+        }
+
+        [Fact]
+        public void J07_ARewardedVideoRevivesOnAShuffledBoard()
+        {
+            ContinueBoard(Jammed);
+            Run("tap 2,2");
+            Run("wait 3");
+            Assert.Contains("Revive?", Screen());
+
+            string output = Run("press UIRevive.OnReviveClicked");
+
+            Assert.Contains("ad rewarded", output);
+            Assert.Equal(State.Play, Now);
+            Assert.True(Rm.IsAlreadyRevive);
+            Assert.Equal("2 2 2 4 4", Numbers().Split(" / ")[4]);
+        }
+
+        [Fact]
+        public void J08_TheNoMoreMovesPopupContinuesAfterAShuffle()
+        {
+            ContinueBoard(Jammed, more: ("STARS", 50));
+            Run("tap 2,2");
+            Run("wait 3");
+            Run("press UIRevive.OnCloseButtonClicked");
+            Assert.Contains("popup UINoMoreMovesPopup", Screen());
+
+            Run("press UINoMoreMovesPopup.ClickShufflePowerUp");
+
+            Assert.Equal(State.Play, Now);
+            Assert.Equal(40, Rm.Stars);
+            Assert.NotNull(Pair());
+        }
+
+        [Fact]
+        public void J09_UndoBringsBackTheBoardBeforeTheMove()
+        {
+            NewClassicGame();
+            string before = Numbers();
+            Run("touch " + Pair());
+
+            string output = Run("press UIUndo.ClickUndoStep");
+
+            Assert.Contains("ad interstitial inScene", output);
+            Assert.Equal(before, Numbers());
+            Assert.Equal(2, Rm.Undo.Count);
+        }
+
+        [Fact]
+        public void J10_X2DoublesTheTappedTile()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
+            Run("press UIPowerUpPanel.ClickX2PowerUp");
+            Assert.Contains("x2 armed", Screen());
+
+            Run("tap 1,1");
+
+            Assert.Equal(16, Cell(1, 1));
+            Assert.Equal(70, Rm.Stars);
+            Assert.DoesNotContain("x2 armed", Screen());
+        }
+
+        [Fact]
+        public void J11_TheHammerRemovesTheTappedTile()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
+            Run("press UIPowerUpPanel.ClickHammerPowerUp");
+
+            Run("tap 1,0");
+
+            // The column falls by one and a new tile comes in at the top.
+            Assert.Equal(new[] { 8, 4, 8, 4 }, Enumerable.Range(0, 4).Select(r => Cell(1, r)));
+            Assert.Equal(80, Rm.Stars);
+        }
+
+        [Fact]
+        public void J12_ShuffleSortsTheSmallTiles()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
+
+            Run("press UIPowerUpPanel.ClickShufflePowerUp");
+
+            Assert.Equal("4 8 16 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 2 4 8 32 64 / 2 4 8 16 32", Numbers());
+            Assert.Equal(90, Rm.Stars);
+        }
+
+        [Fact]
+        public void J13_AnIdleNearlyJammedBoardPulsesTheUndoButton()
+        {
+            ContinueBoard("2 2 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32");
+            Transform undoPanel = Part("stepPanel").transform;
+
+            float largest = 1f;
+            for (int i = 0; i < 15 * 30; i++)
+            {
+                Game.Wait(Session.FrameTime);
+                largest = Math.Max(largest, undoPanel.localScale.x);
+            }
+
+            Assert.True(largest > 1.1f, "the undo button did not pulse");
+        }
+
+        [Fact]
+        public void J14_PauseLeadsHomeWithTheGameSaved()
+        {
+            NewClassicGame();
+            Run("press UIController.ChangeStateToPauseInGame");
+            Assert.Contains("popup UIPause", Screen());
+
+            Run("press UIPause.ClickHomeButton");
+
+            Assert.Equal(State.Menu, Now);
+            Assert.True(Part("gameSavedMessage").activeSelf);
+            Assert.False(GameEnvironmentManager.IsFinishedEnviroment(GameMode.m5x5));
+        }
+
+        [Fact]
+        public void J15_SettingsSignOutOfGameServices()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickSettingsButton");
+            Assert.Contains("popup UISettings", Screen());
+            Assert.Contains("Sign out", Screen());
+
+            Run("press UISettings.ClickGPGSign");
+
+            Assert.Contains("Sign in", Screen());
+            Assert.False(GameServicesIntegration.Instance.IsAuthenticated);
+        }
+
+        [Fact]
+        public void J16_TheMenuShowsTheBestTileAndTheLeaderboards()
+        {
+            Launch(Returning(("BEST_CELL_NUM_m5x5", 256)));
+            Assert.Contains("256", Screen());
+
+            Assert.Contains("social show leaderboards", Run("press UIMenu.ShowLeaderboard"));
+        }
+
+        [Fact]
+        public void J17_APaidSkinIsBoughtAndWorn()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickShopButton");
+            Assert.Contains("window UISkins", Screen());
+
+            StoreController.PayNextPurchase();
+            Assert.Contains("purchase com.norsano.twodots.winter paid", Run("press UISkinCell[1].BuySkin"));
+
+            Assert.Equal(8, Rm.Skins.CurrentSkinId);
+            Assert.True(Rm.Skins.IsBuySkin(8));
+        }
+
+        [Fact]
+        public void J18_StarsAreBoughtOnlyWhenTheStorePays()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickCoinButton");
+            Assert.Contains("popup UIShopStars", Screen());
+
+            Assert.Contains("purchase com.norsano.twodots.small failed", Run("press UIShopStars.ClickBuyStars 1"));
+            Assert.Equal(0, Rm.Stars);
+
+            StoreController.PayNextPurchase();
+            Run("press UIShopStars.ClickBuyStars 1");
+            Assert.Equal(100, Rm.Stars);
+        }
+
+        [Fact]
+        public void J19_RemovedAdsStopTheInterstitials()
+        {
+            Launch(Returning());
+            Run("press UIMenu.BuyRemoveAds");
+            Assert.False(Rm.IsNoAds);
+
+            StoreController.PayNextPurchase();
+            Run("press UIMenu.BuyRemoveAds");
+
+            Assert.True(Rm.IsNoAds);
+            Assert.DoesNotContain("ad interstitial", Run("press UIMenu.ClickPlayGame"));
+        }
+
+        [Fact]
+        public void J20_ARestoreWithNothingToRestoreSaysSo()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickSettingsButton");
+
+            Assert.Contains("restore failed", Run("press UISettings.RestorePurchases"));
+
+            Assert.Contains("No previous purchases to restore", Screen());
+            Assert.Equal(1, PlayerPrefs.GetInt("IS_ALREADY_RESTORE"));
+        }
+
+        [Fact]
+        public void J21_TheStarterPackIsOfferedAndBought()
+        {
+            Launch(Returning(("SP_CREATED_TIME", Helpers.GetCurrentUnixTimestamp() - 3500)));
+            Run("press UIMenu.ClickPlayGame");
+            Assert.Contains("popup UIStarterPack: Time left: 1d 23h 01m", Screen());
+
+            StoreController.PayNextPurchase();
+            Run("press UIStarterPack.ClickBuy");
+
+            Assert.True(Rm.StarterPack.IsFinished);
+            Assert.Equal(State.Play, Now);
+        }
+
+        [Fact]
+        public void J22_AMenuVideoGivesStars()
+        {
+            Launch(Returning());
+            Assert.Contains("ad rewarded", Run("press UIMenu.ClickRewardedAd"));
+            Assert.Equal(25, Rm.Stars);
+        }
+
+        [Fact]
+        public void J23_TheDailyGiftGivesThirtyStars()
+        {
+            Launch(Returning(("GIFT_USE_TIME", Helpers.GetCurrentUnixTimestamp() - 13 * 3600)));
+            Run("press UITopLeftAreaInMenu.Click");
+            Assert.Contains("popup UIGift", Screen());
+
+            Run("press UIGift.ClickGetGift");
+            Run("wait 3");
+            Run("press UIGift.ClickOk");
+
+            Assert.Equal(30, Rm.Stars);
+            Assert.False(Rm.Gift.IsAvailable);
+            Assert.Equal(State.Menu, Now);
+        }
+
+        [Fact]
+        public void J24_TheLastQuestLetterOpensTheWordAndItsReward()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2'E 2 8 16 32",
+                more: new (string, object)[] { ("DQ_CURRENT_WORD_INDEX", 0), ("DQ_WORD_STATUS", "11110"), ("DQ_OPENED_WORD_TIME", "0") });
+
+            Run("touch 0,0 1,0");
+            Assert.Contains("popup UIDailyQuest", Screen());
+
+            Run("press UIDailyQuest.GetReward");
+
+            Assert.Equal(10, Rm.Stars);
+            Assert.Equal(DailyQuestState.Timeout, Rm.DailyQuest.State);
+        }
+
+        [Fact]
+        public void J25_ACompletedMissionIsClaimed()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 4 4 8 16 32",
+                more: new (string, object)[] { ("BEST_CELL_NUM_m5x5", 128), ("M_CURR_MISSION", Mission(0, 19)) });
+            Assert.Contains("popup UIMissions: Mission 1 | Make 8 20 times | 19/20", Screen());
+            Run("press UIMissions.ClickClose");
+
+            Run("touch 0,0 1,0");
+            Run("wait 3");
+            Assert.Contains("popup UIMissions", Screen());
+
+            Run("press UIMissions.ClickClaim");
+
+            Assert.Equal(20, Rm.Stars);
+            Assert.Equal(1, Rm.Mission.CurrentMission.Id);
+        }
+
+        [Fact]
+        public void J26_TheFirstChallengeIsWonAndOpensTheNext()
+        {
+            Launch(Returning());
+            Run("press UIMenu.ClickChallenges");
+            Assert.Contains("levels open: 1/45", Screen());
+
+            Run("press UIChallengeLevel[Level0].Click");
+            Settle();
+            Assert.Contains("challenge 1: Reach 16", Screen());
+            Run("touch 0,0 1,0");
+            Run("wait 1");
+
+            Assert.Contains("popup UIFinishChallenge", Screen());
+            Assert.Equal(2, Rm.Challenges.CountOpenChallenges);
+        }
+
+        [Fact]
+        public void J27_ReachingA512PaysStars()
+        {
+            ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 256 256 8 16 32");
+
+            Run("touch 0,0 1,0");
+            Assert.Contains("popup UIReachedStar: 512 reached! | 5", Screen());
+
+            Run("wait 1");
+            Run("press UIReachedStar.ClickContinue");
+
+            Assert.Equal(5, Rm.Stars);
+            Assert.DoesNotContain("UIReachedStar", Screen());
+        }
+
+        [Fact]
+        public void J28_AGameOverAt512AsksForARating()
+        {
+            ContinueBoard(Jammed.Replace("2 4 2 4 2 / 4", "512 4 2 4 2 / 4"));
+            Run("tap 2,2");
+            Run("wait 3");
+            Run("press UIRevive.OnCloseButtonClicked");
+            Run("press UINoMoreMovesPopup.ClickNewGame");
+            Run("wait 1");
+            Assert.Contains("popup UIRateUs", Screen());
+
+            Assert.Contains("OpenURL market://", Run("press UIRateUs.ClickYes"));
+            Assert.Equal(2, Rm.RateUsValue);
+        }
+
+        [Fact]
+        public void J29_TheGameOverScreenshotIsShared()
+        {
+            ContinueBoard(Jammed);
+            Run("tap 2,2");
+            Run("wait 3");
+
+            Assert.Contains("share I am playing this number puzzle, join me!", Run("press UIController.SocialShare"));
+        }
+
+        [Fact]
+        public void J30_MoreAppsOpensTheAppShelf()
+        {
+            Launch(Returning());
+            Assert.Contains("ad appshelf", Run("press UIController.OnMoreAppsButtonClicked"));
+        }
+
+        [Fact]
+        public void J31_BackPausesAndResumesAGame()
+        {
+            NewClassicGame();
+            Run("back");
+            Assert.Equal(State.Pause, Now);
+            Run("back");
+            Assert.Equal(State.Play, Now);
+        }
+
+        [Fact]
+        public void J32_AReturnToTheAppShowsTheSessionAdAndRestartsTheClock()
+        {
+            Launch(Returning());
+            Run("pause");
+            string output = Run("resume");
+
+            Assert.Contains("ad interstitial sessionStart", output);
+            Assert.Contains("analytics iap_shop_impression", output);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void J33_TheDeveloperPanelOpensAfterTenTapsAndDoublesTheTiles()
+        {
+            NewClassicGame();
+            string before = Numbers();
+            for (int i = 0; i < 10; i++)
+            {
+                Run("press UIDeveloperPanel.ClickForOpenDeveloperPanel");
+            }
+            Assert.True(Part("developerPanel").activeSelf);
+
+            Run("press UIDeveloperPanel.ClickDoublesDots");
+
+            Assert.Equal(string.Join(" ", before.Split(' ').Select(n => n == "/" ? n : (int.Parse(n) * 2).ToString())), Numbers());
+        }
+
+        [Fact]
+        public void J34_AnalyticsCountTheGamesOfAMode()
+        {
+            NewClassicGame();
+            AnalyticsService analytics = PSDKMgr.Instance.GetAnalyticsService();
+
+            DeltaDNAAnalytics.Instance.TrackGameplayStart(Rm, true);
+            int first = Convert.ToInt32(analytics.Events.Last().Parameters["gameCount"]);
+            DeltaDNAAnalytics.Instance.TrackGameplayStart(Rm, true);
+
+            AnalyticsEvent second = analytics.Events.Last();
+            Assert.Equal("missionStarted", second.Name);
+            Assert.Equal(first + 1, Convert.ToInt32(second.Parameters["gameCount"]));
+        }
+
+        [Fact]
+        public void J35_TheSavedBoardHistoryKeepsTheThreeNewest()
+        {
+            Launch(Returning());
+            GameEnvironmentManager environment = new GameEnvironmentManager(GameMode.m3x3);
+            environment.New(GameMode.m3x3);
+            for (int i = 1; i <= 4; i++)
+            {
+                environment.AddGridState(new System.Collections.Generic.Dictionary<string, string> { { "Desk0_0", (2 << i).ToString() } });
+            }
+
+            GameEnvironmentManager reloaded = new GameEnvironmentManager(GameMode.m3x3);
+            Assert.Equal(3, reloaded.CountGridStates);
+            Assert.Equal("32", reloaded.GetCurrentGridState()["Desk0_0"]);
+            Assert.Equal("8", reloaded.GetPrevPrevGridState()["Desk0_0"]);
+            Assert.True(reloaded.IssetEnviroment(GameMode.m3x3));
+        }
+
+        [Fact]
+        public void J36_TheRestartQuestionAsksTwiceBeforeLeaving()
+        {
+            NewClassicGame();
+            Run("press UIController.ShowRestartGameConfirmPopup");
+            Assert.Contains("popup UIMessagePopup: Do you want to restart?", Screen());
+
+            Run("press UIMessagePopup.noButton");
+            Assert.Equal(State.Play, Now);
+            Assert.DoesNotContain("UIMessagePopup", Screen());
+
+            Run("press UIController.ShowRestartGameConfirmPopup");
+            Run("press UIMessagePopup.yesButton");
+            Assert.Equal(State.Menu, Now);
+        }
+    }
+}
