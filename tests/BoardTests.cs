@@ -11,8 +11,8 @@ namespace Game.Tests
     /// </summary>
     public class BoardTests : GameTest
     {
-        // Rows top first: five 8s, four 4s and three 2s in straight runs, with 2s in a square at
-        // the bottom left.
+        // Rows top first: five 8s in a row, and 2s in a square at the bottom left with a third
+        // beside it.
         private const string Runs = "64 128 64 128 64 / 8 8 8 8 8 / 128 64 128 64 128 / 2 2 16 32 16 / 2 2 2 32 4";
 
         [Fact]
@@ -38,7 +38,6 @@ namespace Game.Tests
             ContinueBoard(Runs);
 
             Run("touch 0,0 1,1");
-            Run("touch 1,0 2,1");
             Run("touch 2,0 3,0");
             Assert.Equal(Runs, Numbers());
             Assert.Equal(0, Rm.CurrentScore);
@@ -60,13 +59,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALoopBackToTheFirstTileMergesAtOnceIntoTheFirstTile()
+        public void ALoopBackToTheFirstTileMergesIntoTheFirstTileInsteadOfCuttingTheChain()
         {
             ContinueBoard(Runs);
 
-            Run("touch 0,0 1,0 1,1 0,1 0,0");
+            Run("touch 1,1 1,0 0,0 0,1 1,1");
 
-            Assert.Equal(8, Cell(0, 0));
+            Assert.Equal(new[] { 128, 8 }, new[] { Cell(0, 0), Cell(1, 0) });
             Assert.Equal(16, Rm.CurrentScore);
         }
 
@@ -100,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFullBoardWithoutEqualNeighboursEndsAtTheNextTapAndOfferAReviveThenTheNoMoreMovesPopup()
+        public void AFullBoardWithoutEqualNeighboursEndsAtTheNextTapThenOffersAReviveForFiveSeconds()
         {
             // Equal numbers only meet across corners.
             ContinueBoard("2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2");

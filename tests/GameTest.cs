@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Assets.Scripts.Synonia;
 using Assets.Scripts.Synonia.Grid;
@@ -53,9 +53,10 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Starts the program on the saves given (none: a first launch) and lets the launch run.
+        /// Starts the program on the saves given (none: a first launch) and lets the launch run for
+        /// the seconds given.
         /// </summary>
-        protected string Launch(Dictionary<string, object> prefs = null, int seed = 1)
+        protected string Launch(Dictionary<string, object> prefs = null, int seed = 1, int seconds = 6)
         {
             if (prefs != null)
             {
@@ -68,13 +69,14 @@ namespace Game.Tests
                     }
                     else
                     {
-                        PlayerPrefs.SetString(pref.Key, Convert.ToString(pref.Value, CultureInfo.InvariantCulture));
+                        // Written in the current culture, as the game writes and reads its times.
+                        PlayerPrefs.SetString(pref.Key, Convert.ToString(pref.Value));
                     }
                 }
                 PlayerPrefs.Save();
             }
             Game = new Session(folder, seed);
-            return Run("wait 6");
+            return Run("wait " + seconds);
         }
 
         /// <summary>
@@ -84,14 +86,14 @@ namespace Game.Tests
         {
             Launch(Returning(more), seed);
             Assert.Equal(State.Menu, Now);
-            Run("press UIMenu.ClickPlayGame");
+            Press("UIMenu.ClickPlayGame");
             Settle();
         }
 
         /// <summary>
         /// A saved board of the mode (prefix: the challenge id) that the launch offers and the player
-        /// continues; a follow-up popup may open. The rows are given top first, as the screen shows them: "2 4 8*" ('*' a star,
-        /// "'E" a quest letter).
+        /// continues; a follow-up popup may open. The rows are given top first, as the screen shows
+        /// them: "2 4 8* / ..." ('*' a star, "'E" a quest letter).
         /// </summary>
         protected void ContinueBoard(string board, GameMode mode = GameMode.m5x5, string prefix = "", int seed = 1, params (string Key, object Value)[] more)
         {
@@ -101,7 +103,7 @@ namespace Game.Tests
             prefs[mode + prefix + "_state0"] = BoardJson(board);
             Launch(prefs, seed);
             Assert.Equal(State.LoaderGrid, Now);
-            Run("press UILoaderGridPopup.Continue");
+            Press("UILoaderGridPopup.Continue");
             Settle();
         }
 
@@ -128,10 +130,25 @@ namespace Game.Tests
         protected string Run(string command)
         {
             string output = Game.Run(command);
-            if (Environment.GetEnvironmentVariable("TRACE") != null) File.AppendAllText("/tmp/trace.txt", "> " + command + "\n" + output); // TRACE
             Assert.DoesNotContain("error:", output);
             Assert.DoesNotContain("Exception: ", output);
             return output;
+        }
+
+        /// <summary>
+        /// A button of the scene: Class[.selector].Method args, as the host's press takes it. The
+        /// class's object must be on the screen, since the host would call it hidden as well.
+        /// </summary>
+        protected string Press(string button)
+        {
+            string target = button.Split(' ')[0];
+            string owner = target.Substring(0, target.LastIndexOf('.'));
+            string selector = owner.Contains('[') ? owner.Substring(owner.IndexOf('[') + 1).TrimEnd(']') : null;
+            owner = owner.Split('[')[0];
+            bool shown = Game.Scene.Roots.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true))
+                .Any(b => b.GetType().Name == owner && b.isActiveAndEnabled && (selector == null || selector.All(char.IsDigit) || b.gameObject.name == selector));
+            Assert.True(shown, owner + " is not on the screen");
+            return Run("press " + button);
         }
 
         protected string Screen() => Run("print");
@@ -139,16 +156,16 @@ namespace Game.Tests
         /// <summary>
         /// The number on the board at column, row (row 0 at the bottom).
         /// </summary>
-        protected int Cell(int column, int row) => Board[column, row].Number;
+        protected int Cell(int column, int row) => Tiles[column, row].Number;
 
-        protected GridItem[,] Board => Game.Scene.MainBoard.GridItems;
+        protected GridItem[,] Tiles => Game.Scene.MainBoard.GridItems;
 
         /// <summary>
         /// The numbers of the board, rows top first, as the screen shows them.
         /// </summary>
         protected string Numbers()
         {
-            GridItem[,] items = Board;
+            GridItem[,] items = Tiles;
             List<string> rows = new List<string>();
             for (int row = items.GetLength(1) - 1; row >= 0; row--)
             {
@@ -170,7 +187,7 @@ namespace Game.Tests
 
         private bool Landed()
         {
-            GridItem[,] items = Board;
+            GridItem[,] items = Tiles;
             return items != null && items.Cast<GridItem>().All(t => t != null && t.Number != 0 && t.IsAvailableToMatch);
         }
 
@@ -179,7 +196,7 @@ namespace Game.Tests
         /// </summary>
         protected string Pair()
         {
-            GridItem[,] items = Board;
+            GridItem[,] items = Tiles;
             for (int c = 0; c < items.GetLength(0); c++)
             {
                 for (int r = 0; r < items.GetLength(1); r++)
@@ -209,30 +226,19 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A part of the scene by its object name.
+        /// The part of the scene that a serialized field of the game's component T points at (the
+        /// first T of the scene).
         /// </summary>
-        protected GameObject Part(string name)
+        protected GameObject PartOf<T>(string field) where T : MonoBehaviour
         {
-            GameObject found = Game.Scene.Roots.Select(root => Find(root.transform, name)).FirstOrDefault(part => part != null);
-            Assert.NotNull(found);
-            return found;
-        }
-
-        private static GameObject Find(Transform parent, string name)
-        {
-            if (parent.gameObject.name == name)
+            T owner = Game.Scene.Roots.SelectMany(root => root.GetComponentsInChildren<T>(true)).First();
+            FieldInfo info = null;
+            for (Type type = typeof(T); info == null; type = type.BaseType)
             {
-                return parent.gameObject;
+                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             }
-            foreach (Transform child in parent)
-            {
-                GameObject found = Find(child, name);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
+            object value = info.GetValue(owner);
+            return value as GameObject ?? ((Component)value).gameObject;
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Synonia;
 using Host;
@@ -21,13 +22,15 @@ namespace Game.Tests
         [Fact]
         public void J01_LaunchShowsTheLogoThenOffersTheSavedBoard()
         {
-            string launch = Launch(new System.Collections.Generic.Dictionary<string, object>
+            string launch = Launch(new Dictionary<string, object>
             {
                 { "START_COUNT", 1 }, { "GRID_STATES_ALREADY_UPGRADE", 1 }, { "m5x5_state0", BoardJson(Jammed) },
                 { "GIFT_USE_TIME", Helpers.GetCurrentUnixTimestamp() }
-            });
-
+            }, seconds: 1);
             Assert.Contains("ad interstitial sessionStart", launch);
+            Assert.Contains("logo: Loading", Screen());
+            Run("wait 5");
+
             Assert.Contains("popup UILoaderGridPopup", Screen());
             Assert.Equal(State.LoaderGrid, Now);
             Assert.Equal(Jammed, Numbers());
@@ -68,10 +71,10 @@ namespace Game.Tests
         public void J04_AGameModeIsPickedFromTheModesWindow()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickGameModes");
+            Press("UIMenu.ClickGameModes");
             Assert.Contains("window UIGameModes", Screen());
 
-            Run("press UIGameModeCell[m4x4].Select");
+            Press("UIGameModeCell[m4x4].Select");
             Settle();
 
             Assert.Equal(State.Play, Now);
@@ -89,7 +92,7 @@ namespace Game.Tests
 
             Run("restart");
             Assert.Contains("popup UILoaderGridPopup", Screen());
-            Run("press UILoaderGridPopup.Continue");
+            Press("UILoaderGridPopup.Continue");
 
             Assert.Equal(State.Play, Now);
             Assert.Equal(before, Numbers());
@@ -102,8 +105,8 @@ namespace Game.Tests
             ContinueBoard(Jammed);
             Run("tap 2,2");
             Run("wait 3");
-            Run("press UIRevive.OnCloseButtonClicked");
-            Run("press UINoMoreMovesPopup.ClickNewGame");
+            Press("UIRevive.OnCloseButtonClicked");
+            Press("UINoMoreMovesPopup.ClickNewGame");
 
             Assert.Contains("popup UIGameOver", Screen());
             Assert.True(Manager.IsGameOver);
@@ -118,7 +121,7 @@ namespace Game.Tests
             Run("wait 3");
             Assert.Contains("Revive?", Screen());
 
-            string output = Run("press UIRevive.OnReviveClicked");
+            string output = Press("UIRevive.OnReviveClicked");
 
             Assert.Contains("ad rewarded", output);
             Assert.Equal(State.Play, Now);
@@ -132,10 +135,10 @@ namespace Game.Tests
             ContinueBoard(Jammed, more: ("STARS", 50));
             Run("tap 2,2");
             Run("wait 3");
-            Run("press UIRevive.OnCloseButtonClicked");
+            Press("UIRevive.OnCloseButtonClicked");
             Assert.Contains("popup UINoMoreMovesPopup", Screen());
 
-            Run("press UINoMoreMovesPopup.ClickShufflePowerUp");
+            Press("UINoMoreMovesPopup.ClickShufflePowerUp");
 
             Assert.Equal(State.Play, Now);
             Assert.Equal(40, Rm.Stars);
@@ -149,7 +152,7 @@ namespace Game.Tests
             string before = Numbers();
             Run("touch " + Pair());
 
-            string output = Run("press UIUndo.ClickUndoStep");
+            string output = Press("UIUndo.ClickUndoStep");
 
             Assert.Contains("ad interstitial inScene", output);
             Assert.Equal(before, Numbers());
@@ -160,7 +163,7 @@ namespace Game.Tests
         public void J10_X2DoublesTheTappedTile()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
-            Run("press UIPowerUpPanel.ClickX2PowerUp");
+            Press("UIPowerUpPanel.ClickX2PowerUp");
             Assert.Contains("x2 armed", Screen());
 
             Run("tap 1,1");
@@ -174,7 +177,7 @@ namespace Game.Tests
         public void J11_TheHammerRemovesTheTappedTile()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
-            Run("press UIPowerUpPanel.ClickHammerPowerUp");
+            Press("UIPowerUpPanel.ClickHammerPowerUp");
 
             Run("tap 1,0");
 
@@ -188,7 +191,7 @@ namespace Game.Tests
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
 
-            Run("press UIPowerUpPanel.ClickShufflePowerUp");
+            Press("UIPowerUpPanel.ClickShufflePowerUp");
 
             Assert.Equal("4 8 16 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 2 4 8 32 64 / 2 4 8 16 32", Numbers());
             Assert.Equal(90, Rm.Stars);
@@ -198,7 +201,7 @@ namespace Game.Tests
         public void J13_AnIdleNearlyJammedBoardPulsesTheUndoButton()
         {
             ContinueBoard("2 2 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32");
-            Transform undoPanel = Part("stepPanel").transform;
+            Transform undoPanel = PartOf<UIUndo>("stepPanel").transform;
 
             float largest = 1f;
             for (int i = 0; i < 15 * 30; i++)
@@ -214,13 +217,13 @@ namespace Game.Tests
         public void J14_PauseLeadsHomeWithTheGameSaved()
         {
             NewClassicGame();
-            Run("press UIController.ChangeStateToPauseInGame");
+            Press("UIController.ChangeStateToPauseInGame");
             Assert.Contains("popup UIPause", Screen());
 
-            Run("press UIPause.ClickHomeButton");
+            Press("UIPause.ClickHomeButton");
 
             Assert.Equal(State.Menu, Now);
-            Assert.True(Part("gameSavedMessage").activeSelf);
+            Assert.True(PartOf<UIMenu>("gameSavedMessage").activeSelf);
             Assert.False(GameEnvironmentManager.IsFinishedEnviroment(GameMode.m5x5));
         }
 
@@ -228,11 +231,11 @@ namespace Game.Tests
         public void J15_SettingsSignOutOfGameServices()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickSettingsButton");
+            Press("UIMenu.ClickSettingsButton");
             Assert.Contains("popup UISettings", Screen());
             Assert.Contains("Sign out", Screen());
 
-            Run("press UISettings.ClickGPGSign");
+            Press("UISettings.ClickGPGSign");
 
             Assert.Contains("Sign in", Screen());
             Assert.False(GameServicesIntegration.Instance.IsAuthenticated);
@@ -244,18 +247,18 @@ namespace Game.Tests
             Launch(Returning(("BEST_CELL_NUM_m5x5", 256)));
             Assert.Contains("256", Screen());
 
-            Assert.Contains("social show leaderboards", Run("press UIMenu.ShowLeaderboard"));
+            Assert.Contains("social show leaderboards", Press("UIMenu.ShowLeaderboard"));
         }
 
         [Fact]
         public void J17_APaidSkinIsBoughtAndWorn()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickShopButton");
+            Press("UIMenu.ClickShopButton");
             Assert.Contains("window UISkins", Screen());
 
             StoreController.PayNextPurchase();
-            Assert.Contains("purchase com.norsano.twodots.winter paid", Run("press UISkinCell[1].BuySkin"));
+            Assert.Contains("purchase com.norsano.twodots.winter paid", Press("UISkinCell[1].BuySkin"));
 
             Assert.Equal(8, Rm.Skins.CurrentSkinId);
             Assert.True(Rm.Skins.IsBuySkin(8));
@@ -265,14 +268,14 @@ namespace Game.Tests
         public void J18_StarsAreBoughtOnlyWhenTheStorePays()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickCoinButton");
+            Press("UIMenu.ClickCoinButton");
             Assert.Contains("popup UIShopStars", Screen());
 
-            Assert.Contains("purchase com.norsano.twodots.small failed", Run("press UIShopStars.ClickBuyStars 1"));
+            Assert.Contains("purchase com.norsano.twodots.small failed", Press("UIShopStars.ClickBuyStars 1"));
             Assert.Equal(0, Rm.Stars);
 
             StoreController.PayNextPurchase();
-            Run("press UIShopStars.ClickBuyStars 1");
+            Press("UIShopStars.ClickBuyStars 1");
             Assert.Equal(100, Rm.Stars);
         }
 
@@ -280,23 +283,23 @@ namespace Game.Tests
         public void J19_RemovedAdsStopTheInterstitials()
         {
             Launch(Returning());
-            Run("press UIMenu.BuyRemoveAds");
+            Press("UIMenu.BuyRemoveAds");
             Assert.False(Rm.IsNoAds);
 
             StoreController.PayNextPurchase();
-            Run("press UIMenu.BuyRemoveAds");
+            Press("UIMenu.BuyRemoveAds");
 
             Assert.True(Rm.IsNoAds);
-            Assert.DoesNotContain("ad interstitial", Run("press UIMenu.ClickPlayGame"));
+            Assert.DoesNotContain("ad interstitial", Press("UIMenu.ClickPlayGame"));
         }
 
         [Fact]
         public void J20_ARestoreWithNothingToRestoreSaysSo()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickSettingsButton");
+            Press("UIMenu.ClickSettingsButton");
 
-            Assert.Contains("restore failed", Run("press UISettings.RestorePurchases"));
+            Assert.Contains("restore failed", Press("UISettings.RestorePurchases"));
 
             Assert.Contains("No previous purchases to restore", Screen());
             Assert.Equal(1, PlayerPrefs.GetInt("IS_ALREADY_RESTORE"));
@@ -306,11 +309,11 @@ namespace Game.Tests
         public void J21_TheStarterPackIsOfferedAndBought()
         {
             Launch(Returning(("SP_CREATED_TIME", Helpers.GetCurrentUnixTimestamp() - 3500)));
-            Run("press UIMenu.ClickPlayGame");
+            Press("UIMenu.ClickPlayGame");
             Assert.Contains("popup UIStarterPack: Time left: 1d 23h 01m", Screen());
 
             StoreController.PayNextPurchase();
-            Run("press UIStarterPack.ClickBuy");
+            Press("UIStarterPack.ClickBuy");
 
             Assert.True(Rm.StarterPack.IsFinished);
             Assert.Equal(State.Play, Now);
@@ -320,7 +323,7 @@ namespace Game.Tests
         public void J22_AMenuVideoGivesStars()
         {
             Launch(Returning());
-            Assert.Contains("ad rewarded", Run("press UIMenu.ClickRewardedAd"));
+            Assert.Contains("ad rewarded", Press("UIMenu.ClickRewardedAd"));
             Assert.Equal(25, Rm.Stars);
         }
 
@@ -328,12 +331,12 @@ namespace Game.Tests
         public void J23_TheDailyGiftGivesThirtyStars()
         {
             Launch(Returning(("GIFT_USE_TIME", Helpers.GetCurrentUnixTimestamp() - 13 * 3600)));
-            Run("press UITopLeftAreaInMenu.Click");
+            Press("UITopLeftAreaInMenu.Click");
             Assert.Contains("popup UIGift", Screen());
 
-            Run("press UIGift.ClickGetGift");
+            Press("UIGift.ClickGetGift");
             Run("wait 3");
-            Run("press UIGift.ClickOk");
+            Press("UIGift.ClickOk");
 
             Assert.Equal(30, Rm.Stars);
             Assert.False(Rm.Gift.IsAvailable);
@@ -349,7 +352,7 @@ namespace Game.Tests
             Run("touch 0,0 1,0");
             Assert.Contains("popup UIDailyQuest", Screen());
 
-            Run("press UIDailyQuest.GetReward");
+            Press("UIDailyQuest.GetReward");
 
             Assert.Equal(10, Rm.Stars);
             Assert.Equal(DailyQuestState.Timeout, Rm.DailyQuest.State);
@@ -361,13 +364,13 @@ namespace Game.Tests
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 4 4 8 16 32",
                 more: new (string, object)[] { ("BEST_CELL_NUM_m5x5", 128), ("M_CURR_MISSION", Mission(0, 19)) });
             Assert.Contains("popup UIMissions: Mission 1 | Make 8 20 times | 19/20", Screen());
-            Run("press UIMissions.ClickClose");
+            Press("UIMissions.ClickClose");
 
             Run("touch 0,0 1,0");
             Run("wait 3");
             Assert.Contains("popup UIMissions", Screen());
 
-            Run("press UIMissions.ClickClaim");
+            Press("UIMissions.ClickClaim");
 
             Assert.Equal(20, Rm.Stars);
             Assert.Equal(1, Rm.Mission.CurrentMission.Id);
@@ -377,10 +380,10 @@ namespace Game.Tests
         public void J26_TheFirstChallengeIsWonAndOpensTheNext()
         {
             Launch(Returning());
-            Run("press UIMenu.ClickChallenges");
+            Press("UIMenu.ClickChallenges");
             Assert.Contains("levels open: 1/45", Screen());
 
-            Run("press UIChallengeLevel[Level0].Click");
+            Press("UIChallengeLevel[Level0].Click");
             Settle();
             Assert.Contains("challenge 1: Reach 16", Screen());
             Run("touch 0,0 1,0");
@@ -399,7 +402,7 @@ namespace Game.Tests
             Assert.Contains("popup UIReachedStar: 512 reached! | 5", Screen());
 
             Run("wait 1");
-            Run("press UIReachedStar.ClickContinue");
+            Press("UIReachedStar.ClickContinue");
 
             Assert.Equal(5, Rm.Stars);
             Assert.DoesNotContain("UIReachedStar", Screen());
@@ -411,12 +414,12 @@ namespace Game.Tests
             ContinueBoard(Jammed.Replace("2 4 2 4 2 / 4", "512 4 2 4 2 / 4"));
             Run("tap 2,2");
             Run("wait 3");
-            Run("press UIRevive.OnCloseButtonClicked");
-            Run("press UINoMoreMovesPopup.ClickNewGame");
+            Press("UIRevive.OnCloseButtonClicked");
+            Press("UINoMoreMovesPopup.ClickNewGame");
             Run("wait 1");
             Assert.Contains("popup UIRateUs", Screen());
 
-            Assert.Contains("OpenURL market://", Run("press UIRateUs.ClickYes"));
+            Assert.Contains("OpenURL market://", Press("UIRateUs.ClickYes"));
             Assert.Equal(2, Rm.RateUsValue);
         }
 
@@ -427,14 +430,14 @@ namespace Game.Tests
             Run("tap 2,2");
             Run("wait 3");
 
-            Assert.Contains("share I am playing this number puzzle, join me!", Run("press UIController.SocialShare"));
+            Assert.Contains("share I am playing this number puzzle, join me!", Press("UIController.SocialShare"));
         }
 
         [Fact]
         public void J30_MoreAppsOpensTheAppShelf()
         {
             Launch(Returning());
-            Assert.Contains("ad appshelf", Run("press UIController.OnMoreAppsButtonClicked"));
+            Assert.Contains("ad appshelf", Press("UIController.OnMoreAppsButtonClicked"));
         }
 
         [Fact]
@@ -466,11 +469,11 @@ namespace Game.Tests
             string before = Numbers();
             for (int i = 0; i < 10; i++)
             {
-                Run("press UIDeveloperPanel.ClickForOpenDeveloperPanel");
+                Press("UIDeveloperPanel.ClickForOpenDeveloperPanel");
             }
-            Assert.True(Part("developerPanel").activeSelf);
+            Assert.True(PartOf<UIDeveloperPanel>("developerPanel").activeSelf);
 
-            Run("press UIDeveloperPanel.ClickDoublesDots");
+            Press("UIDeveloperPanel.ClickDoublesDots");
 
             Assert.Equal(string.Join(" ", before.Split(' ').Select(n => n == "/" ? n : (int.Parse(n) * 2).ToString())), Numbers());
         }
@@ -498,10 +501,11 @@ namespace Game.Tests
             environment.New(GameMode.m3x3);
             for (int i = 1; i <= 4; i++)
             {
-                environment.AddGridState(new System.Collections.Generic.Dictionary<string, string> { { "Desk0_0", (2 << i).ToString() } });
+                environment.AddGridState(new Dictionary<string, string> { { "Desk0_0", (2 << i).ToString() } });
             }
 
             GameEnvironmentManager reloaded = new GameEnvironmentManager(GameMode.m3x3);
+            Assert.Equal(3, environment.CountGridStates);
             Assert.Equal(3, reloaded.CountGridStates);
             Assert.Equal("32", reloaded.GetCurrentGridState()["Desk0_0"]);
             Assert.Equal("8", reloaded.GetPrevPrevGridState()["Desk0_0"]);
@@ -509,18 +513,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J36_TheRestartQuestionAsksTwiceBeforeLeaving()
+        public void J36_AMessagePopupAsksBeforeARestartAndNoKeepsTheGame()
         {
             NewClassicGame();
-            Run("press UIController.ShowRestartGameConfirmPopup");
+            Press("UIController.ShowRestartGameConfirmPopup");
             Assert.Contains("popup UIMessagePopup: Do you want to restart?", Screen());
 
-            Run("press UIMessagePopup.noButton");
+            Press("UIMessagePopup.noButton");
             Assert.Equal(State.Play, Now);
             Assert.DoesNotContain("UIMessagePopup", Screen());
 
-            Run("press UIController.ShowRestartGameConfirmPopup");
-            Run("press UIMessagePopup.yesButton");
+            Press("UIController.ShowRestartGameConfirmPopup");
+            Press("UIMessagePopup.yesButton");
             Assert.Equal(State.Menu, Now);
         }
     }

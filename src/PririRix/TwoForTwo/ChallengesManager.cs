@@ -131,6 +131,8 @@ namespace PririRix.TwoForTwo
 
                                         if (OnFinishChallenge != null)
                                             OnFinishChallenge();
+                                        // One tile down finishes the challenge once.
+                                        return;
                                     }
                                 }
                             }

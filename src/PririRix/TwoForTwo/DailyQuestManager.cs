@@ -74,9 +74,9 @@ namespace PririRix.TwoForTwo
             else
             {
                 var openLetters = GetOpenLettersCount();
-                // While a word is in progress openedWordTime is 0, so this passes and the saved
-                // status decides between InProgress and Reward.
-                if (openedWordTime + сooldown <= Helpers.GetCurrentUnixTimestamp())
+                // While a word is in progress openedWordTime is 0 and the saved status decides
+                // between InProgress and Reward; a claimed word waits in Timeout for the next one.
+                if (openedWordTime == 0)
                 {
                     if (openLetters == currWordStatus.Length)
                     {
