@@ -16,8 +16,11 @@ namespace DG.Tweening
 
     internal static class Eases
     {
+        // The library's default overshoot for OutBack; no caller sets another.
+        private const float Overshoot = 1.70158f;
+
         // Maps the elapsed fraction x of a loop (0..1) to the fraction of the change shown.
-        internal static float Evaluate(Ease ease, float x, float overshoot)
+        internal static float Evaluate(Ease ease, float x)
         {
             if (x <= 0f)
             {
@@ -41,7 +44,7 @@ namespace DG.Tweening
                     return (float)Math.Sin(x * Math.PI / 2);
                 case Ease.OutBack:
                     float y = x - 1f;
-                    return 1f + (overshoot + 1f) * y * y * y + overshoot * y * y;
+                    return 1f + (Overshoot + 1f) * y * y * y + Overshoot * y * y;
                 default:
                     return x;
             }

@@ -27,7 +27,6 @@ namespace DG.Tweening
         internal int Loops = 1;
         internal LoopType LoopType;
         internal Ease Ease = Ease.OutQuad;
-        internal float Overshoot = 1.70158f;
         // Driven by the unscaled frame time, so Time.timeScale does not slow it.
         internal bool IsIndependentUpdate;
         internal TweenCallback OnCompleteCallback;
@@ -191,7 +190,7 @@ namespace DG.Tweening
             {
                 x = 1f - x;
             }
-            Apply(Eases.Evaluate(Ease, x, Overshoot));
+            Apply(Eases.Evaluate(Ease, x));
         }
     }
 
