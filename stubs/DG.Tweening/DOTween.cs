@@ -31,13 +31,9 @@ namespace DG.Tweening
     // Like the library, a control call on a tween that was never built (null) does nothing.
     public static class TweenExtensions
     {
-        // Jumps to the end values and fires OnComplete; a tween that loops forever is left as is.
         public static void Complete(this Tween t)
         {
-            if (t != null && !t.Killed && t.Parent == null && t.Loops >= 0)
-            {
-                t.Goto(t.FullDuration);
-            }
+            t?.Complete();
         }
 
         // True from creation (also during the delay) until paused, killed or completed.

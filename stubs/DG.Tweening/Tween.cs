@@ -164,15 +164,24 @@ namespace DG.Tweening
             Paused = false;
         }
 
+        // Jumps to the end values and fires OnComplete; a tween that loops forever is left as is.
+        internal void Complete()
+        {
+            if (!Killed && Parent == null && Loops >= 0)
+            {
+                Goto(FullDuration);
+            }
+        }
+
         internal void Kill(bool complete)
         {
             if (Killed || Parent != null)
             {
                 return;
             }
-            if (complete && Loops >= 0)
+            if (complete)
             {
-                Goto(FullDuration);
+                Complete();
             }
             Killed = true;
         }
