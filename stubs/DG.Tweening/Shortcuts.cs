@@ -60,6 +60,16 @@ namespace DG.Tweening
             return DOTween.Kill(target);
         }
 
+        // Moves only the alpha of a colour, so a colour set meanwhile keeps its red, green and blue.
+        internal static Tweener Fade(object target, Func<Color> getter, Action<Color> setter, float endValue, float duration)
+        {
+            return Make(target, () => getter().a, a =>
+            {
+                Color c = getter();
+                setter(new Color(c.r, c.g, c.b, a));
+            }, Lerp.Float, endValue, duration);
+        }
+
         internal static Tweener Make<T>(object target, Func<T> getter, Action<T> setter, Func<T, T, float, T> lerp, T endValue, float duration)
         {
             return new ValueTweener<T>(target, getter, setter, lerp, endValue, duration);
@@ -105,11 +115,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return ShortcutExtensions.Make(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, a);
-            }, Lerp.Float, endValue, duration);
+            return ShortcutExtensions.Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
@@ -127,11 +133,7 @@ namespace DG.Tweening
     {
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return ShortcutExtensions.Make(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, a);
-            }, Lerp.Float, endValue, duration);
+            return ShortcutExtensions.Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
     }
 
