@@ -1,18 +1,12 @@
 // Stand-in for the publisher SDK's ads (TabTale PSDK): a rewarded video is always ready and completes at
-// once; an interstitial or the app shelf shows and closes at once. Each ad is kept in Shown and printed.
+// once; an interstitial or the app shelf shows and closes at once. Each ad is printed.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace TabTale.Plugins.PSDK
 {
     public class AdsService
     {
-        /// <summary>
-        /// The ads shown since the last Engine.Reset, e.g. "rewarded", "interstitial sceneTransition".
-        /// </summary>
-        public readonly List<string> Shown = new List<string>();
-
         public bool IsRewardedAdReady()
         {
             return true;
@@ -37,7 +31,6 @@ namespace TabTale.Plugins.PSDK
 
         private void Show(string ad)
         {
-            Shown.Add(ad);
             Engine.Out.WriteLine("ad " + ad);
         }
     }

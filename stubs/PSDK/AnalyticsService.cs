@@ -10,7 +10,6 @@ namespace TabTale.Plugins.PSDK
 {
     public class AnalyticsEvent
     {
-        public long Targets;
         public string Name;
         public IDictionary<string, object> Parameters;
     }
@@ -22,9 +21,11 @@ namespace TabTale.Plugins.PSDK
         /// </summary>
         public readonly List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
 
+        // targets (which analytics back ends) and timed only route the event in the real SDK; here
+        // every event is kept and printed alike.
         public void LogEvent(long targets, string eventName, IDictionary<string, object> eventParams, bool timed)
         {
-            Events.Add(new AnalyticsEvent { Targets = targets, Name = eventName, Parameters = eventParams });
+            Events.Add(new AnalyticsEvent { Name = eventName, Parameters = eventParams });
 
             string line = "analytics " + eventName;
             if (eventParams != null)

@@ -23,7 +23,6 @@ namespace TabTale.Plugins.PSDK
         internal static void Reset()
         {
             instance.analytics.Events.Clear();
-            instance.ads.Shown.Clear();
         }
     }
 }
