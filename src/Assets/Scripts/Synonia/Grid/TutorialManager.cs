@@ -26,7 +26,7 @@ namespace Assets.Scripts.Synonia.Grid
                 _closeButtonGameObject.SetActive(haveCloseButton);
             }
 
-            StartLesson(0, 0f);
+            StartLesson(0);
         }
 
         public void NextTutorial()
@@ -39,7 +39,7 @@ namespace Assets.Scripts.Synonia.Grid
 
             if (_currentLesson + 1 < _lessons.Count)
             {
-                StartLesson(_currentLesson + 1, 0f);
+                StartLesson(_currentLesson + 1);
             }
             else
             {
@@ -61,7 +61,7 @@ namespace Assets.Scripts.Synonia.Grid
             EndTutorial();
         }
 
-        private void StartLesson(int index, float delay)
+        private void StartLesson(int index)
         {
             _currentLesson = index;
 
@@ -73,7 +73,7 @@ namespace Assets.Scripts.Synonia.Grid
             }
 
             _lessons[index].TutorialManagerEvents = this;
-            _lessons[index].StartTutorial(delay);
+            _lessons[index].StartTutorial(0f);
         }
 
         private void EndTutorial()
