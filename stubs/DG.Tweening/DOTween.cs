@@ -86,6 +86,14 @@ namespace DG.Tweening
             return t;
         }
 
+        // The overshoot is used by OutBack only.
+        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
+        {
+            t.Ease = ease;
+            t.Overshoot = overshoot;
+            return t;
+        }
+
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
             t.Loops = loops;

@@ -16,11 +16,8 @@ namespace DG.Tweening
 
     internal static class Eases
     {
-        // The library's default overshoot for OutBack; no caller sets another.
-        private const float Overshoot = 1.70158f;
-
         // Maps the elapsed fraction x of a loop (0..1) to the fraction of the change shown.
-        internal static float Evaluate(Ease ease, float x)
+        internal static float Evaluate(Ease ease, float x, float overshoot)
         {
             if (x <= 0f)
             {
@@ -44,7 +41,7 @@ namespace DG.Tweening
                     return (float)Math.Sin(x * Math.PI / 2);
                 case Ease.OutBack:
                     float y = x - 1f;
-                    return 1f + (Overshoot + 1f) * y * y * y + Overshoot * y * y;
+                    return 1f + (overshoot + 1f) * y * y * y + overshoot * y * y;
                 default:
                     return x;
             }

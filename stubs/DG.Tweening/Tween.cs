@@ -27,6 +27,7 @@ namespace DG.Tweening
         internal int Loops = 1;
         internal LoopType LoopType;
         internal Ease Ease = Ease.OutQuad;
+        internal float Overshoot = 1.70158f;
         // Driven by the unscaled frame time, so Time.timeScale does not slow it.
         internal bool IsIndependentUpdate;
         internal TweenCallback OnCompleteCallback;
@@ -199,7 +200,7 @@ namespace DG.Tweening
             {
                 x = 1f - x;
             }
-            Apply(Eases.Evaluate(Ease, x));
+            Apply(Eases.Evaluate(Ease, x, Overshoot));
         }
     }
 
