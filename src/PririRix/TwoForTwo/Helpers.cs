@@ -81,21 +81,11 @@ namespace PririRix.TwoForTwo
         }
 
         /// <summary>
-        /// An empty string gives an empty dictionary. Values may be strings or numbers (a
-        /// challenge grid), and are kept as text.
+        /// Values may be strings or numbers (a challenge grid), and are kept as text.
         /// </summary>
         public static Dictionary<string, string> DictStringFromJson(string json)
         {
-            Dictionary<string, string> dict = new Dictionary<string, string>();
-            if (!string.IsNullOrEmpty(json))
-            {
-                JsonData data = JsonMapper.ToObject(json);
-                foreach (string key in data.Keys)
-                {
-                    dict[key] = data[key].ToString();
-                }
-            }
-            return dict;
+            return DictFromJson(json, value => value.ToString());
         }
 
         public static string DictStringToJson(Dictionary<string, string> dict)
@@ -105,21 +95,29 @@ namespace PririRix.TwoForTwo
 
         public static Dictionary<string, int> DictIntFromJson(string json)
         {
-            Dictionary<string, int> dict = new Dictionary<string, int>();
-            if (!string.IsNullOrEmpty(json))
-            {
-                JsonData data = JsonMapper.ToObject(json);
-                foreach (string key in data.Keys)
-                {
-                    dict[key] = (int)data[key];
-                }
-            }
-            return dict;
+            return DictFromJson(json, value => (int)value);
         }
 
         public static string DictIntToJson(Dictionary<string, int> dict)
         {
             return JsonMapper.ToJson(dict);
+        }
+
+        /// <summary>
+        /// An empty string gives an empty dictionary.
+        /// </summary>
+        private static Dictionary<string, T> DictFromJson<T>(string json, Func<JsonData, T> convert)
+        {
+            Dictionary<string, T> dict = new Dictionary<string, T>();
+            if (!string.IsNullOrEmpty(json))
+            {
+                JsonData data = JsonMapper.ToObject(json);
+                foreach (string key in data.Keys)
+                {
+                    dict[key] = convert(data[key]);
+                }
+            }
+            return dict;
         }
 
         /// <summary>
