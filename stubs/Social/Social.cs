@@ -1,6 +1,7 @@
 // Stand-in for the engine's Social API (game-services sign-in, achievements, leaderboards): a local player
-// who always signs in; reports of a signed-in player are printed.
+// who always signs in; reports of a signed-in player are kept in Achievements and Scores and printed.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -9,24 +10,44 @@ namespace UnityEngine
     {
         private static readonly LocalUser user = new LocalUser();
 
+        /// <summary>
+        /// Achievement id to the highest progress reported, in percent.
+        /// </summary>
+        public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
+
+        /// <summary>
+        /// Leaderboard id to the best score reported.
+        /// </summary>
+        public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
+
         public static LocalUser localUser { get { return user; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             if (user.authenticated)
             {
+                double kept;
+                Achievements[achievementID] = Achievements.TryGetValue(achievementID, out kept) ? Math.Max(kept, progress) : progress;
                 Engine.Out.WriteLine("social achievement " + achievementID + " " + progress);
             }
-            callback?.Invoke(user.authenticated);
+            if (callback != null)
+            {
+                callback(user.authenticated);
+            }
         }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             if (user.authenticated)
             {
+                long kept;
+                Scores[board] = Scores.TryGetValue(board, out kept) ? Math.Max(kept, score) : score;
                 Engine.Out.WriteLine("social score " + board + " " + score);
             }
-            callback?.Invoke(user.authenticated);
+            if (callback != null)
+            {
+                callback(user.authenticated);
+            }
         }
 
         public static void ShowAchievementsUI()
@@ -42,6 +63,8 @@ namespace UnityEngine
         internal static void Reset()
         {
             user.SignOut();
+            Achievements.Clear();
+            Scores.Clear();
         }
     }
 }
