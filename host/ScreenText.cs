@@ -42,7 +42,7 @@ namespace Host
                 }
             }
 
-            BoardGrid board = ActiveBoard(scene);
+            BoardGrid board = scene.ActiveBoard;
             if (board != null && !covered)
             {
                 GridItem[,] items = board.GridItems;
@@ -63,23 +63,6 @@ namespace Host
             }
             text.AppendLine(Counters(rm, mode));
             return text.ToString();
-        }
-
-        /// <summary>
-        /// The tutorial's board while the tutorial runs, otherwise the game's board once it has
-        /// tiles; null on the menus before any game.
-        /// </summary>
-        public static BoardGrid ActiveBoard(Scene scene)
-        {
-            if (scene.TutorialBoard.gameObject.activeInHierarchy && scene.TutorialBoard.GridItems != null)
-            {
-                return scene.TutorialBoard;
-            }
-            if (scene.MainBoard.gameObject.activeInHierarchy && scene.MainBoard.GridItems != null)
-            {
-                return scene.MainBoard;
-            }
-            return null;
         }
 
         // A number, * for a star, 'X for a quest letter, . for an empty cell.

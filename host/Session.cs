@@ -36,7 +36,7 @@ namespace Host
         /// A restart of the program: the saves are written, everything is dropped and the scene
         /// is loaded again from the same save folder.
         /// </summary>
-        public void Restart()
+        private void Restart()
         {
             Engine.Quit();
             seed++;
@@ -64,11 +64,9 @@ namespace Host
             }
 
             StringWriter output = new StringWriter();
-            Capture(output, () =>
-            {
-                TakeLaunchOutput(output);
-                Execute(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), output);
-            });
+            TakeLaunchOutput(output);
+            Capture(output, () => Execute(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), output));
+            // A restart leaves its launch's output behind.
             TakeLaunchOutput(output);
             return output.ToString();
         }
@@ -182,17 +180,14 @@ namespace Host
                 output.WriteLine("error: cells are written column,row");
                 return;
             }
-            BoardGrid board = ScreenText.ActiveBoard(Scene);
+            BoardGrid board = Scene.ActiveBoard;
             if (board == null || cells.Length == 0)
             {
                 output.WriteLine("error: no board to touch");
                 return;
             }
             // A board that has just been dealt is still dropping its tiles in.
-            for (int i = 0; i < 90 && Busy(board); i++)
-            {
-                Engine.Step(FrameTime);
-            }
+            Land(board);
             for (int i = 0; i < cells.Length; i++)
             {
                 GridItem item = TileAt(board, points[i][0], points[i][1]);
@@ -237,7 +232,14 @@ namespace Host
         {
             Wait(1f);
             // The last lesson's move hands over to the game's board, which is then being dealt.
-            board = ScreenText.ActiveBoard(Scene) ?? board;
+            Land(Scene.ActiveBoard ?? board);
+        }
+
+        /// <summary>
+        /// Up to three seconds of frames, until every tile of the board has landed.
+        /// </summary>
+        private static void Land(BoardGrid board)
+        {
             for (int i = 0; i < 90 && Busy(board); i++)
             {
                 Engine.Step(FrameTime);
@@ -300,7 +302,7 @@ namespace Host
                 output.WriteLine("note: " + className + " is not on screen");
             }
             string[] values = args.Skip(1).ToArray();
-            FieldInfo field = FindField(type, member);
+            FieldInfo field = Scene.FindField(type, member);
             if (field != null && field.GetValue(instance) is Button button)
             {
                 button.onClick.Invoke();
@@ -315,11 +317,8 @@ namespace Host
 
         private MonoBehaviour FindInstance(Type type, string selector)
         {
-            List<MonoBehaviour> all = new List<MonoBehaviour>();
-            foreach (GameObject root in Scene.Roots)
-            {
-                Collect(root, type, all);
-            }
+            List<MonoBehaviour> all = Scene.Roots.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true))
+                .Where(type.IsInstanceOfType).ToList();
             UnityEngine.Object other = UnityEngine.Object.FindObjectOfType(type);
             if (other != null && !all.Contains(other))
             {
@@ -337,34 +336,6 @@ namespace Host
                 return index >= 0 && index < pool.Count ? pool[index] : null;
             }
             return all.FirstOrDefault(b => b.gameObject.name == selector);
-        }
-
-        private static void Collect(GameObject gameObject, Type type, List<MonoBehaviour> found)
-        {
-            foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
-            {
-                if (type.IsInstanceOfType(behaviour))
-                {
-                    found.Add(behaviour);
-                }
-            }
-            foreach (Transform child in gameObject.transform)
-            {
-                Collect(child.gameObject, type, found);
-            }
-        }
-
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return field;
-                }
-            }
-            return null;
         }
 
         /// <summary>
