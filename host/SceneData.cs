@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 using Assets.Base;
@@ -89,38 +90,47 @@ namespace Host
             return levels;
         }
 
-        /// <summary>
-        /// The board as the save system writes it: Desk{i}_{j} number ("0" = a random tile),
-        /// DeskStar{i}_{j} "1" for a star, DeskLetter{i}_{j} one character ("-" = none); j = 0 is
-        /// the bottom row.
-        /// </summary>
+        // A fixed pattern of 2..16 with every fourth cell left to the spawner ("0"), and the
+        // tiles the level's kind needs.
         private static string Board(int id, ChallengeType type, int side, int x, int y)
         {
-            StringBuilder json = new StringBuilder("{");
-            for (int i = 0; i < side; i++)
+            return BoardJson(side, side, (i, j) =>
             {
-                for (int j = 0; j < side; j++)
+                int number = (i * 3 + j * 5 + id) % 4 == 3 ? 0 : 2 << ((i + 2 * j + id) % 4);
+                if (type == ChallengeType.ReachNumberX && j == 0 && i < 2)
                 {
-                    // A fixed pattern of 2..16 with every fourth cell left to the spawner.
-                    int number = (i * 3 + j * 5 + id) % 4 == 3 ? 0 : 2 << ((i + 2 * j + id) % 4);
-                    if (type == ChallengeType.ReachNumberX && j == 0 && i < 2)
-                    {
-                        // The bottom left pair merges straight into the target, so a level can be won
-                        // in one move.
-                        number = x / 2;
-                    }
-                    else if (type == ChallengeType.ConnectXAmountOfYNumberInOneMove && i == 0 && j < x)
-                    {
-                        number = y;
-                    }
-                    else if (type == ChallengeType.MoveDownNumberX && i == 0 && j == side - 1)
-                    {
-                        number = x;
-                    }
-                    bool star = (i + j + id) % 7 == 0;
+                    // The bottom left pair merges straight into the target, so a level can be won
+                    // in one move.
+                    number = x / 2;
+                }
+                else if (type == ChallengeType.ConnectXAmountOfYNumberInOneMove && i == 0 && j < x)
+                {
+                    number = y;
+                }
+                else if (type == ChallengeType.MoveDownNumberX && i == 0 && j == side - 1)
+                {
+                    number = x;
+                }
+                return (number, (i + j + id) % 7 == 0, '-');
+            });
+        }
+
+        /// <summary>
+        /// A board as the save system writes it: Desk{i}_{j} the number ("0" = a random tile),
+        /// DeskStar{i}_{j} "1" for a star, DeskLetter{i}_{j} one character ('-' = none); i is the
+        /// column, j the row with 0 at the bottom.
+        /// </summary>
+        public static string BoardJson(int columns, int rows, Func<int, int, (int Number, bool Star, char Letter)> cell)
+        {
+            StringBuilder json = new StringBuilder("{");
+            for (int i = 0; i < columns; i++)
+            {
+                for (int j = 0; j < rows; j++)
+                {
+                    (int number, bool star, char letter) = cell(i, j);
                     json.Append(json.Length > 1 ? "," : string.Empty);
-                    json.AppendFormat("\"Desk{0}_{1}\":\"{2}\",\"DeskStar{0}_{1}\":\"{3}\",\"DeskLetter{0}_{1}\":\"-\"",
-                        i, j, number, star ? 1 : 0);
+                    json.AppendFormat("\"Desk{0}_{1}\":\"{2}\",\"DeskStar{0}_{1}\":\"{3}\",\"DeskLetter{0}_{1}\":\"{4}\"",
+                        i, j, number, star ? 1 : 0, letter);
                 }
             }
             return json.Append("}").ToString();

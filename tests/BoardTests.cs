@@ -101,8 +101,7 @@ namespace Game.Tests
         [Fact]
         public void AFullBoardWithoutEqualNeighboursEndsAtTheNextTapThenOffersAReviveForFiveSeconds()
         {
-            // Equal numbers only meet across corners.
-            ContinueBoard("2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2");
+            ContinueBoard(Jammed);
 
             Run("tap 4,4");
             Assert.True(Manager.IsGameOver);

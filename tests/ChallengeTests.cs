@@ -38,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void AJammedBoardWinsAJamChallenge()
         {
-            ContinueLevel(3, "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2");
+            ContinueLevel(3, Jammed);
 
             Run("tap 0,0");
             Run("wait 1");
@@ -50,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void AJammedBoardLosesAReachChallengeAfterTheRevive()
         {
-            ContinueLevel(0, "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2");
+            ContinueLevel(0, Jammed);
 
             Run("tap 0,0");
             Run("wait 3");

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using Assets.Scripts.Synonia;
 using Assets.Scripts.Synonia.Grid;
 using Host;
@@ -22,6 +20,10 @@ namespace Game.Tests
     /// </summary>
     public abstract class GameTest : IDisposable
     {
+        // No equal neighbours anywhere: equal numbers only meet across corners, so the first tap
+        // ends the game.
+        protected const string Jammed = "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2";
+
         private readonly string folder = Path.Combine(Path.GetTempPath(), "twofortwo-test-" + Guid.NewGuid().ToString("N"));
 
         protected Session Game { get; private set; }
@@ -110,21 +112,12 @@ namespace Game.Tests
         protected static string BoardJson(string board)
         {
             string[][] rows = board.Split('/').Select(r => r.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
-            StringBuilder json = new StringBuilder("{");
-            for (int row = 0; row < rows.Length; row++)
+            return SceneData.BoardJson(rows[0].Length, rows.Length, (column, row) =>
             {
-                for (int column = 0; column < rows[row].Length; column++)
-                {
-                    string cell = rows[row][column];
-                    int j = rows.Length - 1 - row;
-                    string letter = cell.Contains('\'') ? cell.Substring(cell.IndexOf('\'') + 1) : "-";
-                    string number = new string(cell.TakeWhile(char.IsDigit).ToArray());
-                    json.Append(json.Length > 1 ? "," : string.Empty);
-                    json.AppendFormat("\"Desk{0}_{1}\":\"{2}\",\"DeskStar{0}_{1}\":\"{3}\",\"DeskLetter{0}_{1}\":\"{4}\"",
-                        column, j, number, cell.Contains('*') ? 1 : 0, letter);
-                }
-            }
-            return json.Append("}").ToString();
+                string cell = rows[rows.Length - 1 - row][column];
+                int letter = cell.IndexOf('\'');
+                return (int.Parse(new string(cell.TakeWhile(char.IsDigit).ToArray())), cell.Contains('*'), letter >= 0 ? cell[letter + 1] : '-');
+            });
         }
 
         protected string Run(string command)
@@ -141,14 +134,9 @@ namespace Game.Tests
         /// </summary>
         protected string Press(string button)
         {
-            string target = button.Split(' ')[0];
-            string owner = target.Substring(0, target.LastIndexOf('.'));
-            string selector = owner.Contains('[') ? owner.Substring(owner.IndexOf('[') + 1).TrimEnd(']') : null;
-            owner = owner.Split('[')[0];
-            bool shown = Game.Scene.Roots.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true))
-                .Any(b => b.GetType().Name == owner && b.isActiveAndEnabled && (selector == null || selector.All(char.IsDigit) || b.gameObject.name == selector));
-            Assert.True(shown, owner + " is not on the screen");
-            return Run("press " + button);
+            string output = Run("press " + button);
+            Assert.DoesNotContain("is not on screen", output);
+            return output;
         }
 
         protected string Screen() => Run("print");
@@ -232,13 +220,22 @@ namespace Game.Tests
         protected GameObject PartOf<T>(string field) where T : MonoBehaviour
         {
             T owner = Game.Scene.Roots.SelectMany(root => root.GetComponentsInChildren<T>(true)).First();
-            FieldInfo info = null;
-            for (Type type = typeof(T); info == null; type = type.BaseType)
-            {
-                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            }
-            object value = info.GetValue(owner);
+            object value = Scene.FindField(owner.GetType(), field).GetValue(owner);
             return value as GameObject ?? ((Component)value).gameObject;
+        }
+
+        /// <summary>
+        /// The largest scale the parts reach while the seconds pass (1 if none pulses).
+        /// </summary>
+        protected float LargestScaleOver(float seconds, params Transform[] parts)
+        {
+            float largest = 1f;
+            for (int i = 0; i < seconds * 30; i++)
+            {
+                Game.Wait(Session.FrameTime);
+                largest = Math.Max(largest, parts.Max(p => p.localScale.x));
+            }
+            return largest;
         }
 
         public void Dispose()

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using Host;
 using PririRix.TwoForTwo;
 using UnityEngine;
 using Xunit;
@@ -13,17 +11,6 @@ namespace Game.Tests
     /// </summary>
     public class HintTests : GameTest
     {
-        private float LargestScaleOver(float seconds, params Transform[] parts)
-        {
-            float largest = 1f;
-            for (int i = 0; i < seconds * 30; i++)
-            {
-                Game.Wait(Session.FrameTime);
-                largest = Math.Max(largest, parts.Max(p => p.localScale.x));
-            }
-            return largest;
-        }
-
         private Transform[] Buttons => new[] { "x2Btn", "hammerBtn", "shuffleBtn", "stepPanel" }
             .Select(f => f == "stepPanel" ? PartOf<UIUndo>(f).transform : PartOf<UIPowerUpPanel>(f).transform).ToArray();
 

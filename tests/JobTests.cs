@@ -16,9 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class JobTests : GameTest
     {
-        // No equal neighbours anywhere, so the first tap ends the game.
-        private const string Jammed = "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2";
-
         [Fact]
         public void J01_LaunchShowsTheLogoThenOffersTheSavedBoard()
         {
@@ -203,14 +200,7 @@ namespace Game.Tests
             ContinueBoard("2 2 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32");
             Transform undoPanel = PartOf<UIUndo>("stepPanel").transform;
 
-            float largest = 1f;
-            for (int i = 0; i < 15 * 30; i++)
-            {
-                Game.Wait(Session.FrameTime);
-                largest = Math.Max(largest, undoPanel.localScale.x);
-            }
-
-            Assert.True(largest > 1.1f, "the undo button did not pulse");
+            Assert.True(LargestScaleOver(15, undoPanel) > 1.1f, "the undo button did not pulse");
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using Assets.Scripts.Synonia;
 using PririRix.TwoForTwo;
 using UnityEngine;
@@ -21,11 +22,8 @@ namespace Game.Tests
         /// </summary>
         private void PlayWithMission(int id, int current = 0, string board = Board, GameMode mode = GameMode.m5x5, params (string, object)[] more)
         {
-            (string, object)[] prefs = new (string, object)[more.Length + 2];
-            prefs[0] = ("BEST_CELL_NUM_m5x5", 128);
-            prefs[1] = ("M_CURR_MISSION", Mission(id, current));
-            more.CopyTo(prefs, 2);
-            ContinueBoard(board, mode, more: prefs);
+            (string, object)[] mission = { ("BEST_CELL_NUM_m5x5", 128), ("M_CURR_MISSION", Mission(id, current)) };
+            ContinueBoard(board, mode, more: mission.Concat(more).ToArray());
             Assert.Equal(State.Missions, Now);
             Press("UIMissions.ClickClose");
             Assert.Equal(State.Play, Now);

@@ -48,8 +48,7 @@ namespace Game.Tests
         [Fact]
         public void AnEndedGameIsNotOfferedAgain()
         {
-            const string jammed = "2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2 / 4 2 4 2 4 / 2 4 2 4 2";
-            ContinueBoard(jammed, more: ("SP_IS_FINISHED", 1));
+            ContinueBoard(Jammed, more: ("SP_IS_FINISHED", 1));
             Run("tap 0,0");
             Run("wait 3");
             Run("back");
@@ -62,7 +61,7 @@ namespace Game.Tests
             Settle();
 
             Assert.Equal(State.Play, Now);
-            Assert.NotEqual(jammed, Numbers());
+            Assert.NotEqual(Jammed, Numbers());
         }
 
         [Fact]
