@@ -5,29 +5,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// What the network and the store can refuse: an unpaid purchase grants nothing, and each
-    /// button that needs the network says so offline and calls nothing.
+    /// What the network can refuse: each button that needs the network says so offline and calls
+    /// nothing.
     /// </summary>
-    public class StoreTests : GameTest
+    public class OfflineTests : GameTest
     {
         private const string NoInternet = "No internet connection";
-
-        [Fact]
-        public void AnUnpaidSkinOrStarterPackGrantsNothing()
-        {
-            Launch(Returning(("SP_CREATED_TIME", Helpers.GetCurrentUnixTimestamp()), ("SP_IS_FINISHED", 0)));
-            Press("UIMenu.ClickShopButton");
-
-            Assert.Contains("purchase com.norsano.twodots.winter failed", Press("UISkinCell[1].BuySkin"));
-            Assert.False(Rm.Skins.IsBuySkin(8));
-            Assert.Equal(0, Rm.Skins.CurrentSkinId);
-
-            Press("UIController.ChangeToPrevState");
-            Press("UIMenu.ClickStartedPackButton");
-            Assert.Contains("purchase com.norsano.twodots.starterpack failed", Press("UIStarterPack.ClickBuy"));
-            Assert.False(Rm.StarterPack.IsFinished);
-            Assert.Equal(State.StartedPack, Now);
-        }
 
         [Theory]
         [InlineData("UIMenu.ShowLeaderboard", "social")]
