@@ -253,6 +253,7 @@ namespace Host
             {
                 return false;
             }
+            // The lesson's board is not refilled, so an empty cell there waits for no tile.
             bool refills = board.GetComponent<GridTutorial>() == null;
             foreach (GridItem item in items)
             {
