@@ -11,11 +11,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
+        // The heading is shown only in the editor, so it is not kept.
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 

@@ -5,37 +5,32 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24 = 3
     }
 
     public class Material : Object
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public Color color { get; set; } = Color.white;
-
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
         }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        // The pixels are not kept, so the format and mipmaps change nothing.
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
         {
         }
+
+        public int width { get; }
+        public int height { get; }
 
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -48,20 +43,16 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
+        // The sprite is only shown, and drawing shows nothing, so the texture and area are not kept.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = "Sprite" };
+            return new Sprite { name = "Sprite" };
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get => material; set => material = value; }
         public int sortingOrder { get; set; }
     }
 
@@ -75,18 +66,13 @@ namespace UnityEngine
     {
         private Vector3[] positions = new Vector3[0];
 
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
+        internal Color startColor { get; private set; } = Color.white;
+        internal Color endColor { get; private set; } = Color.white;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
+        public void SetVertexCount(int count) => System.Array.Resize(ref positions, count);
 
-        public void SetVertexCount(int count) => positionCount = count;
+        // A point past the vertex count is an error, as in the engine.
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
 
         public void SetColors(Color start, Color end)
         {
@@ -98,10 +84,11 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public Color startColor { get; set; } = Color.white;
-        public bool isPlaying { get; private set; }
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        // Drawing shows nothing, so playing the effect changes nothing.
+        public void Play()
+        {
+        }
     }
 
     public class Camera : Behaviour
@@ -130,19 +117,15 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public int sortingOrder { get; set; }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class CircleCollider2D : Behaviour
     {
         public float radius { get; set; } = 0.5f;
-        public Vector2 offset { get; set; }
     }
 }

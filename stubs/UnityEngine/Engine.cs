@@ -101,7 +101,7 @@ namespace UnityEngine
                 SendToLive("Update");
                 RunCoroutines(false);
                 RunInvokes();
-                DG.Tweening.TweenEngine.Tick(Time.deltaTime, Time.unscaledDeltaTime);
+                DG.Tweening.TweenEngine.Tick(Time.deltaTime, dt);
                 SendToLive("LateUpdate");
                 RunCoroutines(true);
                 Input.EndFrame();
@@ -348,7 +348,7 @@ namespace UnityEngine
                 CircleCollider2D col = go.destroyed ? null : go.GetComponent<CircleCollider2D>();
                 if (col != null && col.enabled && go.activeInHierarchy)
                 {
-                    Vector3 d = go.transform.position + (Vector3)col.offset - point;
+                    Vector3 d = go.transform.position - point;
                     float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y);
                     if (distance <= col.radius * Math.Abs(go.transform.localScale.x) && distance < bestDistance)
                     {

@@ -5,31 +5,26 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Menu = 319
     }
 
     public class Input
     {
-        private static bool held;
         internal static bool downThisFrame;
         internal static bool upThisFrame;
         private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount => 0;
 
         public static bool GetMouseButtonDown(int button) => button == 0 && downThisFrame;
         public static bool GetMouseButtonUp(int button) => button == 0 && upThisFrame;
-        public static bool GetMouseButton(int button) => button == 0 && (held || downThisFrame);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
 
         internal static void Press(bool down)
         {
-            held = down;
             if (down)
             {
                 downThisFrame = true;
@@ -52,7 +47,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            held = false;
             mousePosition = Vector3.zero;
             multiTouchEnabled = true;
         }

@@ -6,27 +6,14 @@ namespace UnityEngine
         // Kept in double so that long runs of small steps add up without drift.
         internal static double timeD;
         internal static double unscaledTimeD;
-        private static float scale = 1f;
 
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledTimeD;
-        public static float realtimeSinceStartup => (float)unscaledTimeD;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
-
-        public static float timeScale
-        {
-            get { return scale; }
-            set { scale = value; }
-        }
+        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
-            frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = dt * scale;
+            deltaTime = dt * timeScale;
             unscaledTimeD += dt;
             timeD += deltaTime;
         }
@@ -35,11 +22,8 @@ namespace UnityEngine
         {
             timeD = 0;
             unscaledTimeD = 0;
-            scale = 1f;
+            timeScale = 1f;
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
-            fixedDeltaTime = 0.02f;
-            frameCount = 0;
         }
     }
 }
