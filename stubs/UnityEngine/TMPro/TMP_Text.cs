@@ -6,41 +6,31 @@ namespace TMPro
 {
     public struct TMP_CharacterInfo
     {
-        public char character;
-        public Vector3 bottomLeft;
         public Vector3 bottomRight;
     }
 
     public class TMP_TextInfo
     {
         public TMP_CharacterInfo[] characterInfo;
-        public int characterCount;
     }
 
     public abstract class TMP_Text : Graphic
     {
-        public virtual string text { get; set; } = "";
-        public float fontSize { get; set; } = 36f;
+        // Half the default font size (36), which no text here changes.
+        private const float CharWidth = 18f;
+
+        public string text { get; set; } = "";
 
         public void SetText(string text) => this.text = text;
-
-        public float preferredWidth => CharWidth * (text ?? "").Length;
-
-        private float CharWidth => fontSize * 0.5f;
 
         // Characters are laid out left to right from the object's origin, each half a font size wide.
         public TMP_TextInfo GetTextInfo(string text)
         {
             text = text ?? "";
-            TMP_TextInfo info = new TMP_TextInfo { characterCount = text.Length, characterInfo = new TMP_CharacterInfo[text.Length] };
+            TMP_TextInfo info = new TMP_TextInfo { characterInfo = new TMP_CharacterInfo[text.Length] };
             for (int i = 0; i < text.Length; i++)
             {
-                info.characterInfo[i] = new TMP_CharacterInfo
-                {
-                    character = text[i],
-                    bottomLeft = new Vector3(i * CharWidth, 0f, 0f),
-                    bottomRight = new Vector3((i + 1) * CharWidth, 0f, 0f)
-                };
+                info.characterInfo[i].bottomRight = new Vector3((i + 1) * CharWidth, 0f, 0f);
             }
             return info;
         }
