@@ -4,10 +4,8 @@ namespace UnityEngine
     public struct Mathf
     {
         public static int Abs(int value) => System.Math.Abs(value);
-        public static float Abs(float value) => System.Math.Abs(value);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         // The engine rounds halves to even, as System.Math.Round does by default.
@@ -15,7 +13,5 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
         public static float Log(float f, float p) => (float)System.Math.Log(f, p);
         public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
     }
 }

@@ -40,16 +40,12 @@ namespace UnityEngine
             store.Strings[key] = value;
         }
 
-        public static bool HasKey(string key) => store.Ints.ContainsKey(key) || store.Floats.ContainsKey(key) || store.Strings.ContainsKey(key);
-
         public static void DeleteKey(string key)
         {
             store.Ints.Remove(key);
             store.Floats.Remove(key);
             store.Strings.Remove(key);
         }
-
-        public static void DeleteAll() => store = new Store();
 
         public static void Save()
         {

@@ -12,15 +12,9 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).SqrMagnitude() < 1e-10f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
@@ -47,11 +41,8 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y)
+        public Vector3(float x, float y) : this(x, y, 0f)
         {
-            this.x = x;
-            this.y = y;
-            z = 0f;
         }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
@@ -59,10 +50,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
-        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
         // Like the engine, equality allows a tiny error so that positions reached by arithmetic compare equal.
         public static bool operator ==(Vector3 a, Vector3 b)
@@ -86,7 +73,6 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion();
 
         public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
     }
 
     public struct Rect
