@@ -10,10 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool active;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true, false)
         {
         }
@@ -129,12 +125,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)

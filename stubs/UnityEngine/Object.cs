@@ -55,10 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
         public static Object FindObjectOfType(Type type)
@@ -67,56 +63,20 @@ namespace UnityEngine
             {
                 if (!go.destroyed && go.activeInHierarchy)
                 {
-                    foreach (Component c in go.components)
+                    Component found = go.GetComponent(type);
+                    if (found != null)
                     {
-                        if (type.IsInstanceOfType(c))
-                        {
-                            return c;
-                        }
+                        return found;
                     }
                 }
             }
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<T> found = new List<T>();
-            foreach (GameObject go in Engine.Objects)
-            {
-                if (!go.destroyed && go.activeInHierarchy)
-                {
-                    found.AddRange(go.GetComponents<T>());
-                }
-            }
-            return found.ToArray();
-        }
+        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = Clone(original, parent, false, o =>
-            {
-                o.transform.position = position;
-                o.transform.rotation = rotation;
-            });
-            return clone;
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return Clone(original, parent, instantiateInWorldSpace, null);
-        }
-
-        private static T Clone<T>(T original, Transform parent, bool worldSpace, Action<GameObject> place) where T : Object
+        // The clone keeps its local position under the new parent, as the engine's Instantiate(original, parent) does.
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (IsNull(original))
             {
@@ -141,9 +101,8 @@ namespace UnityEngine
             }
             if (parent != null)
             {
-                root.transform.SetParentSilently(parent, worldSpace);
+                root.transform.SetParentSilently(parent, false);
             }
-            place?.Invoke(root);
             if (root.activeInHierarchy)
             {
                 Engine.Activate(root);

@@ -12,11 +12,7 @@ namespace UnityEngine
         private Vector3 scale = Vector3.one;
         private Vector3 localEuler;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent => parentTransform;
 
         public int childCount => children.Count;
 
@@ -58,12 +54,6 @@ namespace UnityEngine
             set { eulerAngles = value.eulerAngles; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(localEuler); }
-            set { localEuler = value.eulerAngles; }
-        }
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         // Moving under a parent can switch the object on or off in the hierarchy, which runs OnEnable/OnDisable.
@@ -95,38 +85,6 @@ namespace UnityEngine
                 position = world;
                 eulerAngles = worldEuler;
             }
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-                parentTransform.children.Add(this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-                parentTransform.children.Insert(0, this);
-            }
-        }
-
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-
-        public Transform Find(string name)
-        {
-            foreach (Transform child in children)
-            {
-                if (child.name == name)
-                {
-                    return child;
-                }
-            }
-            return null;
         }
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
@@ -178,9 +136,6 @@ namespace UnityEngine
         public Vector2 sizeDelta;
         public Vector2 offsetMin;
         public Vector2 offsetMax;
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         // Without a layout pass the anchored position is simply the local position in the plane.
         public Vector2 anchoredPosition
@@ -189,7 +144,8 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+        // The pivot is always the centre here, as nothing moves it.
+        public Rect rect => new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y);
 
         internal override void CopyLocalFrom(Transform other)
         {
@@ -199,9 +155,6 @@ namespace UnityEngine
                 sizeDelta = r.sizeDelta;
                 offsetMin = r.offsetMin;
                 offsetMax = r.offsetMax;
-                anchorMin = r.anchorMin;
-                anchorMax = r.anchorMax;
-                pivot = r.pivot;
             }
         }
     }
