@@ -6,11 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
 
@@ -20,7 +16,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
+    public sealed class WaitForSecondsRealtime
     {
         internal readonly float Seconds;
 
@@ -30,14 +26,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Routine;
         internal string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal bool Done;
@@ -75,7 +70,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+            Coroutine co = new Coroutine { Owner = owner, MethodName = methodName };
             co.Stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -186,24 +181,8 @@ namespace UnityEngine
             invokes.Add(new InvokeEntry { Owner = owner, MethodName = methodName, Due = Time.timeD + time, Rate = rate });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry entry in invokes)
-            {
-                if (entry.Owner == owner && (methodName == null || entry.MethodName == methodName))
-                {
-                    entry.Cancelled = true;
-                }
-            }
-            invokes.RemoveAll(entry => entry.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return invokes.Exists(e => !e.Cancelled && e.Owner == owner && (methodName == null || e.MethodName == methodName));
-        }
-
-        // A repeating call that fell behind (a long frame) is made once for each period that passed.
+        // A repeating call that fell behind (a long frame) is made once for each period that passed;
+        // the calls of a destroyed behaviour lapse here.
         private static void RunInvokes()
         {
             foreach (InvokeEntry entry in invokes.ToArray())
@@ -218,7 +197,7 @@ namespace UnityEngine
                     {
                         entry.Cancelled = true;
                     }
-                    MethodInfo method = entry.Owner.GetType().GetMethod(entry.MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                    MethodInfo method = FindMethod(entry.Owner, entry.MethodName, 0);
                     if (method == null)
                     {
                         Debug.LogError("Trying to Invoke method: " + entry.MethodName + " couldn't be called.");

@@ -12,7 +12,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         private static readonly List<Object> destroyQueue = new List<Object>();
-        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         private static int frame;
         private static GameObject pressed;
 
@@ -273,7 +273,6 @@ namespace UnityEngine
                 Send(mb, "OnDestroy");
             }
             StopCoroutines(co => co.Owner == mb);
-            CancelInvokes(mb, null);
         }
 
         // Start runs once, before the first Update, for behaviours that are enabled on an active object;
@@ -362,31 +361,35 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour mb, string message, params object[] args)
         {
-            Type type = mb.GetType();
-            if (!messages.TryGetValue((type, message), out MethodInfo method))
-            {
-                method = FindMessage(type, message, args.Length);
-                messages[(type, message)] = method;
-            }
+            MethodInfo method = FindMethod(mb, message, args.Length);
             if (method != null)
             {
                 Call(mb, method, args);
             }
         }
 
-        private static MethodInfo FindMessage(Type type, string message, int argCount)
+        // Messages, Invoke and StartCoroutine by name find the script's method by name, private ones and
+        // those of its base scripts too; the lookups are kept per type.
+        internal static MethodInfo FindMethod(MonoBehaviour mb, string name, int argCount)
         {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            Type type = mb.GetType();
+            if (messages.TryGetValue((type, name, argCount), out MethodInfo found))
+            {
+                return found;
+            }
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == message && m.GetParameters().Length == argCount)
+                    if (m.Name == name && m.GetParameters().Length == argCount)
                     {
-                        return m;
+                        found = m;
+                        break;
                     }
                 }
             }
-            return null;
+            messages[(type, name, argCount)] = found;
+            return found;
         }
 
         // A script's exception is logged and the frame goes on, as in the engine.

@@ -1,5 +1,4 @@
 // Stand-in for the engine's MonoBehaviour: the game's scripts; their messages (Awake, Update, ...) are found by name and sent by Engine.
-using System;
 using System.Collections;
 using System.Reflection;
 
@@ -26,7 +25,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            MethodInfo method = Engine.FindMethod(this, methodName, 0);
             if (method == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -36,17 +35,9 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine && c.Owner == this);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.Routine == routine && c.Owner == this);
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.MethodName == methodName && c.Owner == this);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.Owner == this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }
