@@ -165,11 +165,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    if (mb.live)
-                    {
-                        mb.live = false;
-                        Send(mb, "OnDisable");
-                    }
+                    Disable(mb);
                     StopCoroutines(co => co.Owner == mb);
                 }
             }
@@ -200,6 +196,15 @@ namespace UnityEngine
             Send(mb, "OnEnable");
         }
 
+        private static void Disable(MonoBehaviour mb)
+        {
+            if (mb.live)
+            {
+                mb.live = false;
+                Send(mb, "OnDisable");
+            }
+        }
+
         internal static void EnabledChanged(MonoBehaviour mb)
         {
             if (!mb.awoken || !mb.gameObject.activeInHierarchy)
@@ -210,10 +215,9 @@ namespace UnityEngine
             {
                 Enable(mb);
             }
-            else if (!mb.enabled && mb.live)
+            else if (!mb.enabled)
             {
-                mb.live = false;
-                Send(mb, "OnDisable");
+                Disable(mb);
             }
         }
 
@@ -263,11 +267,7 @@ namespace UnityEngine
 
         private static void Retire(MonoBehaviour mb)
         {
-            if (mb.live)
-            {
-                mb.live = false;
-                Send(mb, "OnDisable");
-            }
+            Disable(mb);
             if (mb.awoken)
             {
                 Send(mb, "OnDestroy");
