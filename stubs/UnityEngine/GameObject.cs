@@ -90,17 +90,8 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (Component c in components)
-            {
-                if (c is T found)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
+        // T may be an interface, which the engine allows here.
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {

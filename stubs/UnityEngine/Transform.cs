@@ -89,13 +89,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
-        internal override void Attach(GameObject go)
-        {
-            base.Attach(go);
-            children = new List<Transform>();
-            parentTransform = null;
-        }
-
         internal virtual void CopyLocalFrom(Transform other)
         {
             local = other.local;
