@@ -30,11 +30,7 @@ namespace UnityEngine
 
         internal static void Seed(int seed) => rng = new System.Random(seed);
 
-        public static float value => (float)rng.NextDouble();
-
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
-
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
     }
 
     public class Debug
