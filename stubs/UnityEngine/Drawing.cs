@@ -64,6 +64,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
+        // The points and colours are kept as set; no game code reads them back. A point past the
+        // vertex count fails here, where the engine reports it as an error.
         private Vector3[] positions = new Vector3[0];
 
         internal Color startColor { get; private set; } = Color.white;
@@ -71,7 +73,6 @@ namespace UnityEngine
 
         public void SetVertexCount(int count) => System.Array.Resize(ref positions, count);
 
-        // A point past the vertex count is an error, as in the engine.
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
 
         public void SetColors(Color start, Color end)
