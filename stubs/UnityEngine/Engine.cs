@@ -12,7 +12,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         private static readonly List<Object> destroyQueue = new List<Object>();
-        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         private static int frame;
         private static GameObject pressed;
 
@@ -101,7 +101,7 @@ namespace UnityEngine
                 SendToLive("Update");
                 RunCoroutines(false);
                 RunInvokes();
-                DG.Tweening.TweenEngine.Tick(Time.deltaTime, Time.unscaledDeltaTime);
+                DG.Tweening.TweenEngine.Tick(Time.deltaTime, dt);
                 SendToLive("LateUpdate");
                 RunCoroutines(true);
                 Input.EndFrame();
@@ -165,11 +165,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    if (mb.live)
-                    {
-                        mb.live = false;
-                        Send(mb, "OnDisable");
-                    }
+                    Disable(mb);
                     StopCoroutines(co => co.Owner == mb);
                 }
             }
@@ -200,6 +196,15 @@ namespace UnityEngine
             Send(mb, "OnEnable");
         }
 
+        private static void Disable(MonoBehaviour mb)
+        {
+            if (mb.live)
+            {
+                mb.live = false;
+                Send(mb, "OnDisable");
+            }
+        }
+
         internal static void EnabledChanged(MonoBehaviour mb)
         {
             if (!mb.awoken || !mb.gameObject.activeInHierarchy)
@@ -210,10 +215,9 @@ namespace UnityEngine
             {
                 Enable(mb);
             }
-            else if (!mb.enabled && mb.live)
+            else if (!mb.enabled)
             {
-                mb.live = false;
-                Send(mb, "OnDisable");
+                Disable(mb);
             }
         }
 
@@ -263,17 +267,12 @@ namespace UnityEngine
 
         private static void Retire(MonoBehaviour mb)
         {
-            if (mb.live)
-            {
-                mb.live = false;
-                Send(mb, "OnDisable");
-            }
+            Disable(mb);
             if (mb.awoken)
             {
                 Send(mb, "OnDestroy");
             }
             StopCoroutines(co => co.Owner == mb);
-            CancelInvokes(mb, null);
         }
 
         // Start runs once, before the first Update, for behaviours that are enabled on an active object;
@@ -348,7 +347,7 @@ namespace UnityEngine
                 CircleCollider2D col = go.destroyed ? null : go.GetComponent<CircleCollider2D>();
                 if (col != null && col.enabled && go.activeInHierarchy)
                 {
-                    Vector3 d = go.transform.position + (Vector3)col.offset - point;
+                    Vector3 d = go.transform.position - point;
                     float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y);
                     if (distance <= col.radius * Math.Abs(go.transform.localScale.x) && distance < bestDistance)
                     {
@@ -362,31 +361,35 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour mb, string message, params object[] args)
         {
-            Type type = mb.GetType();
-            if (!messages.TryGetValue((type, message), out MethodInfo method))
-            {
-                method = FindMessage(type, message, args.Length);
-                messages[(type, message)] = method;
-            }
+            MethodInfo method = FindMethod(mb, message, args.Length);
             if (method != null)
             {
                 Call(mb, method, args);
             }
         }
 
-        private static MethodInfo FindMessage(Type type, string message, int argCount)
+        // Messages, Invoke and StartCoroutine by name find the script's method by name, private ones and
+        // those of its base scripts too; the lookups are kept per type.
+        internal static MethodInfo FindMethod(MonoBehaviour mb, string name, int argCount)
         {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            Type type = mb.GetType();
+            if (messages.TryGetValue((type, name, argCount), out MethodInfo found))
+            {
+                return found;
+            }
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == message && m.GetParameters().Length == argCount)
+                    if (m.Name == name && m.GetParameters().Length == argCount)
                     {
-                        return m;
+                        found = m;
+                        break;
                     }
                 }
             }
-            return null;
+            messages[(type, name, argCount)] = found;
+            return found;
         }
 
         // A script's exception is logged and the frame goes on, as in the engine.

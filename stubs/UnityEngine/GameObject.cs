@@ -10,10 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool active;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true, false)
         {
         }
@@ -94,17 +90,8 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (Component c in components)
-            {
-                if (c is T found)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
+        // T may be an interface, which the engine allows here.
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {
@@ -129,12 +116,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
