@@ -40,7 +40,7 @@ namespace Host
             if (save == null)
             {
                 string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                save = local.Length > 0 ? Path.Combine(local, "TwoForTwo") : "save";
+                save = local.Length > 0 ? Path.Combine(local, "merge-puzzle") : "save";
             }
 
             Session session = new Session(save, seed);
