@@ -92,6 +92,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AThreeByThreeGameOverShowsTheHighestTileReached()
+        {
+            // The two 32s make a 64, after which no equal neighbours are left, whatever falls in.
+            ContinueBoard("16 16 8 / 8 32 4 / 32 32 2", GameMode.m3x3, more: PackSeen);
+            Run("touch 0,0 1,0");
+            Run("tap 0,0");
+            Run("wait 3");
+            Press("UIRevive.OnCloseButtonClicked");
+            Press("UINoMoreMovesPopup.ClickNewGame");
+            Run("wait 1");
+
+            // The score, the last tile, the best tile.
+            Assert.Contains("popup UIGameOver: 64 | 64 | 64", Screen());
+        }
+
+        [Fact]
         public void AMoveChallengeThatRunsOutOffersAReviveWorthFiveMoves()
         {
             ContinueBoard("64 128 64 128 / 8 16 8 16 / 128 64 128 64 / 2 2 8 32", GameMode.challenges, "1",

@@ -108,7 +108,7 @@ namespace Assets.Scripts.Synonia.Grid
             GetComponent<IGridEvents>().CheckAllItemsInColumnsHaveGround(_needToChelColumns);
             GetComponent<IGridEvents>().ItemMatchComplete(_needToChelColumns);
 
-            if (ResourceManager.Instance.CurrentGameMode == GameMode.m5x5 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4)
+            if (ResourceManager.Instance.CurrentGameMode == GameMode.m5x5 || ResourceManager.Instance.CurrentGameMode == GameMode.m4x4 || ResourceManager.Instance.CurrentGameMode == GameMode.m3x3)
             {
                 // The burst, sound and event fire only when nextNumber beats the highest tile
                 // reached so far in this mode.
