@@ -391,7 +391,9 @@ namespace Game.Tests
             Run("touch 0,0 1,0");
             Assert.Contains("popup UIReachedStar: 512 reached! | 5", Screen());
 
-            Run("wait 1");
+            // Continue within the popup's first second leaves it up and pays nothing.
+            Press("UIReachedStar.ClickContinue");
+            Assert.Equal(0, Rm.Stars);
             Press("UIReachedStar.ClickContinue");
 
             Assert.Equal(5, Rm.Stars);

@@ -723,12 +723,15 @@ namespace PririRix.TwoForTwo
       PlayerPrefs.SetInt(UIController.REACHED_STAR_POPUP_STATUS, 1);
     }
 
-    public void AnimHideReachedStarPopup()
+    /// <summary>
+    /// True when the popup really closes, so that its reward is paid once per showing.
+    /// </summary>
+    public bool AnimHideReachedStarPopup()
     {
-      // Close requests in the first second after showing are ignored, so the stored status stays 1
-      // and the popup stays up. For example, shown at t=10.0, a close at t=10.8 does nothing and
-      // one at t=11.1 hides it.
-      if(startShowReachedStarPopupTime + 1f < Time.time)
+      // Close requests in the first second after showing, or once it has closed, are ignored, so
+      // the stored status stays 1 and the popup stays up. For example, shown at t=10.0, a close at
+      // t=10.8 does nothing and one at t=11.1 hides it.
+      if(startShowReachedStarPopupTime + 1f < Time.time && PlayerPrefs.GetInt(UIController.REACHED_STAR_POPUP_STATUS, 0) == 1)
       {
         Sequence sequence = DOTween.Sequence();
         reachedStarPopup.RectTr.anchoredPosition = new Vector2(0, 0);
@@ -745,7 +748,9 @@ namespace PririRix.TwoForTwo
         // not show the popup again.
         PlayerPrefs.SetInt(UIController.REACHED_STAR_POPUP_STATUS, 0);
         PlayerPrefs.SetInt(UIController.REACHED_STAR_POPUP_RWD, 0);
+        return true;
       }
+      return false;
     }
 
     #endregion

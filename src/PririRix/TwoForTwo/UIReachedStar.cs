@@ -125,25 +125,27 @@ namespace PririRix.TwoForTwo
 
         public void ClickContinue()
         {
-            // Stars are added only inside the chosen path; with an interstitial they arrive in its
-            // callback, while the analytics call below runs at once.
+            // Stars are added only when the popup really closes; with an interstitial they arrive
+            // in its callback, while the analytics call below runs at once.
             if (isAlreadyLookedAd)
             {
-                AnimCollectStars();
-                ResourceManager.Instance.Stars += addedStars;
-                uiController.AnimHideReachedStarPopup();
+                CollectStarsOnClose();
             }
             else
             {
-                PublishingService.Instance.ShowSceneTransitionInterstitial(delegate
-                {
-                    AnimCollectStars();
-                    ResourceManager.Instance.Stars += addedStars;
-                    uiController.AnimHideReachedStarPopup();
-                });
+                PublishingService.Instance.ShowSceneTransitionInterstitial(CollectStarsOnClose);
             }
 
             DeltaDNAAnalytics.Instance.TrackReceiveCoins(ResourceManager.Instance, addedStars, "Reward coins after reached best number", "reward");
+        }
+
+        private void CollectStarsOnClose()
+        {
+            if (uiController.AnimHideReachedStarPopup())
+            {
+                AnimCollectStars();
+                ResourceManager.Instance.Stars += addedStars;
+            }
         }
 
         private void AnimCollectStars()
