@@ -7,6 +7,7 @@ using PririRix.TwoForTwo;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -371,7 +372,12 @@ namespace Game.Tests
         {
             Launch(Returning());
             Press("UIMenu.ClickChallenges");
+            string fifteen = string.Join(" | ", Enumerable.Range(1, 15));
+            Assert.Contains("window UIChallenges: " + fifteen + " | " + fifteen + " | " + fifteen + Environment.NewLine, Screen());
             Assert.Contains("levels open: 1/45", Screen());
+            // Each group's buttons stand on the group's own shadow colour.
+            Assert.Equal(3, Game.Scene.Roots.SelectMany(r => r.GetComponentsInChildren<UIChallengeLevel>(true))
+                .Select(l => ((Image)Scene.FindField(typeof(UIChallengeLevel), "bg").GetValue(l)).color).Distinct().Count());
 
             Press("UIChallengeLevel[Level0].Click");
             Settle();

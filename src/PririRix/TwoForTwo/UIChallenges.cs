@@ -62,6 +62,23 @@ namespace PririRix.TwoForTwo
         private void Awake()
         {
             rm = ResourceManager.Instance;
+
+            // The 45 level buttons are built from the template, fifteen a group: ids 0-14 easy,
+            // 15-29 medium, 30-44 hard.
+            allChallenges = new UIChallengeLevel[45];
+            CreateLevels(easyRootLevels, 0, easyFrontColor, easyShadowColor, easyCurrentColor, easyNotActiveColor);
+            CreateLevels(mediumRootLevels, 15, mediumFrontColor, mediumShadowColor, mediumCurrentColor, mediumNotActiveColor);
+            CreateLevels(hardRootLevels, 30, hardFrontColor, hardShadowColor, hardCurrentColor, hardNotActiveColor);
+        }
+
+        private void CreateLevels(RectTransform root, int firstId, Color32 frontColor, Color32 shadowColor, Color32 currentColor, Color32 notActiveColor)
+        {
+            for (int id = firstId; id < firstId + 15; id++)
+            {
+                allChallenges[id] = Instantiate(levelTemplate, root);
+                allChallenges[id].name = "Level" + id;
+                allChallenges[id].Init(this, id, frontColor, shadowColor, currentColor, notActiveColor);
+            }
         }
 
         private void OnEnable()
