@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The saved boards across restarts of the program: one per mode, none once a game ended, and
-    /// the one move from the old single save.
+    /// The saves across restarts of the program: a board per mode, none once a game ended, the
+    /// one move from the old single save, and the goods.
     /// </summary>
     public class SaveTests : GameTest
     {
@@ -87,6 +87,19 @@ namespace Game.Tests
 
             Assert.Equal(State.Gift, Now);
             Assert.DoesNotContain("UIMissions", Screen());
+        }
+
+        [Fact]
+        public void AGoodsValueIsSavedWhenTheProgramEndsAndReadBackAtTheNextLaunch()
+        {
+            Launch(Returning());
+            Press("Goods.OnSetGoodsActionEvent coins 7");
+
+            // The first end saves the value set, the second the value read back at launch.
+            Run("restart");
+            Run("restart");
+
+            Assert.Equal(7, PlayerPrefs.GetInt("GOODS_coins"));
         }
 
         [Fact]

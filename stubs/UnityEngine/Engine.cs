@@ -57,8 +57,13 @@ namespace UnityEngine
             UnityEngine.Purchasing.StoreController.Reset();
         }
 
+        // The program's end switches every behaviour off (OnDisable), then writes the saves.
         public static void Quit()
         {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                Disable(mb);
+            }
             PlayerPrefs.Save();
         }
 

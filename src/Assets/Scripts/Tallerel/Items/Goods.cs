@@ -31,7 +31,7 @@ namespace Assets.Scripts.Tallerel.Items
             ResetCurrentGoodsActionEvent += ResetCurrentValue;
         }
 
-        private void Disable()
+        private void OnDisable()
         {
             foreach (TypicalGoods tg in _typicalGoodsList)
             {
@@ -47,7 +47,7 @@ namespace Assets.Scripts.Tallerel.Items
         {
             foreach (TypicalGoods tg in _typicalGoodsList)
             {
-                if (tg.Name.Equals(id)) tg.Value = _typicalGoodsList.Count + value;
+                if (tg.Name.Equals(id)) tg.Value = value;
             }
         }
         private void ResetCurrentValue(string id)
