@@ -4,8 +4,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The stars a new best tile pays, doubled by a video and still owed after a restart, and the
-    /// skin a purchase puts on the board.
+    /// The stars a new best tile pays, doubled by a video and still owed after a restart, the skin
+    /// that 100 stars buy, and the skin a purchase puts on the board.
     /// </summary>
     public class RewardTests : GameTest
     {
@@ -25,6 +25,19 @@ namespace Game.Tests
             Press("UIReachedStar.ClickContinue");
             Assert.Equal(20, Rm.Stars);
             Assert.DoesNotContain("UIReachedStar", Screen());
+        }
+
+        [Fact]
+        public void AHundredStarsBuyASkinNotOwnedYet()
+        {
+            Launch(Returning(("STARS", 100)));
+
+            Press("UIController.ChangeStateToRndSkinShop");
+
+            Assert.Equal(State.Menu, Now);
+            Assert.Equal(0, Rm.Stars);
+            Press("UIMenu.ClickShopButton");
+            Assert.Contains("USE | Winter", Screen());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts.Synonia.Grid;
 using UnityEngine.UI;
@@ -150,6 +151,28 @@ namespace PririRix.TwoForTwo
         public void BuySkin(int id)
         {
             PlayerPrefs.SetInt(KeyBoughtSkin + id, 1);
+        }
+
+        /// <summary>
+        /// Buys one skin of the data that is not owned yet, picked at random; false when every skin
+        /// is owned.
+        /// </summary>
+        public bool BuyRandomSkin()
+        {
+            List<int> notOwned = new List<int>();
+            foreach (Skin skin in data)
+            {
+                if (!IsBuySkin(skin.Id))
+                {
+                    notOwned.Add(skin.Id);
+                }
+            }
+            if (notOwned.Count == 0)
+            {
+                return false;
+            }
+            BuySkin(notOwned[UnityEngine.Random.Range(0, notOwned.Count)]);
+            return true;
         }
 
         public void BuyAllSkins()

@@ -441,6 +441,14 @@ namespace PririRix.TwoForTwo
             if(!startedPackPopup.ActiveSelf) AnimShowStartedPackPopup();
             break;
           }
+        case State.RandomSkin:
+          {
+            // 100 stars buy a random skin not owned yet; with every skin owned nothing is taken.
+            // Back to the previous state once the 0.2 s guard of ChangePrevGameState has passed.
+            if(ResourceManager.Instance.Skins.BuyRandomSkin()) ResourceManager.Instance.Stars -= 100;
+            DOVirtual.DelayedCall(0.25f, gameManager.ChangePrevGameState);
+            break;
+          }
       }
     }
 
