@@ -15,10 +15,10 @@ namespace Host
     {
         public static readonly string[] QuestWords = { "MERGE", "BOARD", "STARS", "TILES", "CHAIN" };
 
-        // The lesson is a 3x3 board, read column by column from the bottom: the only pair is the
-        // two 2s on the left; merged, they drop a 4 next to the 4 of the middle column, and those
-        // two make the 8 that ends the lesson.
-        public static readonly List<int> TutorialNumbers = new List<int> { 2, 2, 32, 4, 16, 64, 32, 2, 16 };
+        // The lesson is a 3x3 board, read column by column from the bottom: the two 2s on the left,
+        // merged, drop a 4 next to the 4 of the middle column, and those two make the 8 that ends
+        // the lesson. The two 2s at the top right are the wrong pair, which restarts the lesson.
+        public static readonly List<int> TutorialNumbers = new List<int> { 2, 2, 32, 4, 16, 64, 32, 2, 2 };
         public const int TutorialTarget = 8;
         public const int TutorialMoves = 2;
 

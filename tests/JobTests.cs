@@ -39,8 +39,14 @@ namespace Game.Tests
         public void J02_FirstLaunchTeachesOnTheLessonBoardThenStartsAGame()
         {
             Launch();
-            Assert.StartsWith("state: Tutorial", Screen());
-            Assert.Contains("board 3x3", Screen());
+            string lesson = Screen();
+            Assert.StartsWith("state: Tutorial", lesson);
+            Assert.Contains("board 3x3", lesson);
+
+            // The wrong pair first: the lesson starts again on its first board.
+            Run("touch 2,1 2,2");
+            Run("wait 1");
+            Assert.Equal(lesson, Screen());
 
             Run("touch 0,0 0,1");
             Run("touch 0,0 1,0");
