@@ -38,6 +38,16 @@ namespace Game.Tests
             Assert.Equal(0, Rm.Stars);
             Press("UIMenu.ClickShopButton");
             Assert.Contains("USE | Winter", Screen());
+
+            // Bought in the open shop, the skin is drawn there as owned at once.
+            Launch(Returning(("STARS", 100), ("SKIN_BOUGHT_8", 0)));
+            Press("UIMenu.ClickShopButton");
+            Press("UIController.ChangeStateToRndSkinShop");
+            Assert.Equal(State.SkinsShop, Now);
+            Assert.Equal(0, Rm.Stars);
+            Assert.Contains("USE | Winter", Screen());
+            Run("back");
+            Assert.Equal(State.Menu, Now);
         }
 
         [Fact]

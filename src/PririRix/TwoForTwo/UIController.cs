@@ -444,7 +444,9 @@ namespace PririRix.TwoForTwo
         case State.RandomSkin:
           {
             // 100 stars buy a random skin not owned yet; with every skin owned nothing is taken.
-            // Back to the previous state once the 0.2 s guard of ChangePrevGameState has passed.
+            // Back to the previous state once the 0.2 s guard of ChangePrevGameState has passed; an
+            // open skins shop is closed so that the return to it redraws the bought skin.
+            if(skins.gameObject.activeSelf)     skins.gameObject.SetActive(false);
             if(ResourceManager.Instance.Skins.BuyRandomSkin()) ResourceManager.Instance.Stars -= 100;
             DOVirtual.DelayedCall(0.25f, gameManager.ChangePrevGameState);
             break;
