@@ -430,10 +430,23 @@ namespace Game.Tests
         [Fact]
         public void J29_TheGameOverScreenshotIsShared()
         {
-            ContinueBoard(Jammed);
+            ContinueBoard(Jammed, more: ("m4x4_state0", BoardJson("2 4 2 4 / 4 2 4 2 / 2 4 2 4 / 4 2 4 2")));
             Run("tap 2,2");
             Run("wait 3");
 
+            Assert.Contains("share I am playing this number puzzle, join me!", Press("UIController.SocialShare"));
+
+            // The next game over, on the saved 4x4 board, frees the first screenshot.
+            Texture2D first = GameManager.CurrTextureScreenshot;
+            Press("UIRevive.OnCloseButtonClicked");
+            Press("UINoMoreMovesPopup.ClickNewGame");
+            Press("UIGameOver.ClickHome");
+            Press("UIMenu.ClickGameModes");
+            Press("UIGameModeCell[m4x4].Select");
+            Press("UILoaderGridPopup.Continue");
+            Run("tap 2,2");
+            Run("wait 3");
+            Assert.False(first);
             Assert.Contains("share I am playing this number puzzle, join me!", Press("UIController.SocialShare"));
         }
 

@@ -618,6 +618,11 @@ namespace Assets.Scripts.Synonia
             yield return new WaitForEndOfFrame();
             int width = Screen.width;
             int height = Screen.height;
+            // Only the newest screenshot is shown or shared, so the previous texture is freed.
+            if (CurrTextureScreenshot != null)
+            {
+                Destroy(CurrTextureScreenshot);
+            }
             CurrTextureScreenshot = new Texture2D(width, height, TextureFormat.RGB24, false);
             CurrTextureScreenshot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             CurrTextureScreenshot.Apply();

@@ -252,6 +252,16 @@ namespace Assets.Scripts.Synonia.Grid
             }
         }
 
+        // The one-frame release is read every frame here: a frame may run no physics step, and
+        // FixedUpdate would then miss it and leave the chain taken.
+        private void Update()
+        {
+            if (Input.GetMouseButtonUp(0))
+            {
+                PlaceAllItems(true);
+            }
+        }
+
         /// <summary>
         /// The live line runs from the last taken tile to the pointer. Both ends are forced to the
         /// padding z so the line draws at a fixed depth.
@@ -280,10 +290,10 @@ namespace Assets.Scripts.Synonia.Grid
                 _linesGroupGameObject.GetComponent<LineRenderer>().SetVertexCount(0);
             }
 
-            // The chain is committed on release, on Escape or Menu, or when the list was emptied
-            // elsewhere since the last tick. Passing true makes the merge count all tiles but the
-            // one released on.
-            if ((Input.GetMouseButtonUp(0)) || Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.Menu) || (_lastTakenItemsCount != takenGridItemsList.Count && takenGridItemsList.Count == 0))
+            // The chain is committed on Escape or Menu, or when the list was emptied elsewhere
+            // since the last tick, as Update commits it on release. Passing true makes the merge
+            // count all tiles but the one released on.
+            if (Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.Menu) || (_lastTakenItemsCount != takenGridItemsList.Count && takenGridItemsList.Count == 0))
             {
                 PlaceAllItems(true);
             }

@@ -79,7 +79,10 @@ namespace Assets.Scripts.Synonia.Grid
                 {
                     item.Letter = '-';
                     ResourceManager.Instance.DailyQuest.OpenLetter();
-                    soundManager.PlaySound("MatchNewNumber");
+                    if (soundManager != null)
+                    {
+                        soundManager.PlaySound("MatchNewNumber");
+                    }
                 }
 
                 //  to not delete last item

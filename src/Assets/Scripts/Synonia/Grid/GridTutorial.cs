@@ -250,6 +250,8 @@ namespace Assets.Scripts.Synonia.Grid
             if (_cantBe.Move == _currentMove)
             {
                 if (GetComponent<Grid>().GridItems[(int)_cantBe.Position.x,
+                 (int)_cantBe.Position.y] != null &&
+                 GetComponent<Grid>().GridItems[(int)_cantBe.Position.x,
                  (int)_cantBe.Position.y].GetComponent<GridItem>().Number ==
                  _cantBe.Number)
                 {
@@ -279,6 +281,9 @@ namespace Assets.Scripts.Synonia.Grid
         private void CompliteTutorial()
         {
             _complite = true;
+
+            // The hand's sequence loops forever, so it is ended with the hand.
+            _pointingMoveSequence.Kill();
 
             Destroy(_pointingGameObject);
 
