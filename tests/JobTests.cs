@@ -243,6 +243,8 @@ namespace Game.Tests
         {
             Launch(Returning(("BEST_CELL_NUM_m5x5", 256)));
             Assert.Contains("256", Screen());
+            // The menu's window blurs its own backdrop.
+            Assert.Equal(7f, PartOf<PririRix.UI.UIAnimWindow>("bgBlur").GetComponent<Image>().materialForRendering.GetFloat("_Radius"));
 
             Assert.Contains("social show leaderboards", Press("UIMenu.ShowLeaderboard"));
         }

@@ -68,7 +68,9 @@ namespace Game.Tests
         public void ANewGameFromTheLoaderDropsTheSavedBoardAndScore()
         {
             const string board = "2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 2 8 16 32";
-            Launch(Returning(("m5x5_isFinishedGame", 0), ("m5x5_state0", BoardJson(board)), ("m5x5_score", 40)));
+            const string older = "4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 4 16 32 64";
+            Launch(Returning(("m5x5_isFinishedGame", 0), ("m5x5_state0", BoardJson(board)), ("m5x5_state1", BoardJson(older)),
+                ("m5x5_state2", BoardJson(older)), ("m5x5_score", 40)));
             Assert.Equal(State.LoaderGrid, Now);
 
             Press("UILoaderGridPopup.NewGame");
@@ -77,6 +79,14 @@ namespace Game.Tests
             Assert.Equal(State.Play, Now);
             Assert.NotEqual(board, Numbers());
             Assert.Equal(0, Rm.CurrentScore);
+
+            // Nor does the old game come back at the next launch, however far undo goes.
+            Run("restart");
+            Press("UILoaderGridPopup.Continue");
+            Press("UIUndo.ClickUndoStep");
+            Run("wait 1");
+            Press("UIUndo.ClickUndoStep");
+            Assert.NotEqual(older, Numbers());
         }
 
         [Fact]

@@ -209,7 +209,8 @@ namespace PririRix.TwoForTwo
 		}
 
 		/// <summary>
-		/// Only existing states are written, so after New the old _state keys stay in PlayerPrefs.
+		/// Existing states are written and the _state keys past them deleted, so after New no
+		/// state of the previous game stays in PlayerPrefs.
 		/// </summary>
 		private void Save(GameMode gameMode)
 		{
@@ -219,6 +220,10 @@ namespace PririRix.TwoForTwo
 			for(int i = 0; i < gridStates.Count; i++)
 			{
 				PlayerPrefs.SetString(enviromentName + "_state" + i, Helpers.DictStringToJson(gridStates[i]));
+			}
+			for(int i = gridStates.Count; i < 3; i++)
+			{
+				PlayerPrefs.DeleteKey(enviromentName + "_state" + i);
 			}
  
 			PlayerPrefs.SetInt(enviromentName + "_countdownModeTimer", countdownModeTimer);

@@ -70,6 +70,11 @@ namespace PririRix.TwoForTwo
             StartCoroutine(Helpers.AnimRouletteNumberText(currentScore, 0, ResourceManager.Instance.CurrentScore, 1f, 0.5f));
             if (GameManager.CurrTextureScreenshot != null)
             {
+                // The sprite of the previous opening is freed before a new one is made.
+                if (screenshotSprite != null)
+                {
+                    Destroy(screenshotSprite);
+                }
                 screenshotSprite = Sprite.Create(GameManager.CurrTextureScreenshot, Rect.MinMaxRect(0, 0, GameManager.CurrTextureScreenshot.width, GameManager.CurrTextureScreenshot.height), new Vector2(0.5f, 0.5f));
                 screenshotImage.sprite = screenshotSprite;
                 // Width is scaled so the image keeps the screenshot's aspect at height 262, then
@@ -129,6 +134,8 @@ namespace PririRix.TwoForTwo
             // tile.
             if (ResourceManager.Instance.BestCellNums[GameMode.m4x4.ToString()] == 0 && ResourceManager.Instance.BestCellNums[GameMode.m3x3.ToString()] == 0)
             {
+                // The shake of an earlier opening is ended first, so only one loops.
+                animSq.Kill();
                 animSq = DOTween.Sequence();
                 animSq.Append(homeRectTr.DOLocalRotate(new Vector3(0f, 0f, 3f), .15f));
                 animSq.Append(homeRectTr.DOLocalRotate(new Vector3(0f, 0f, -3f), .3f));

@@ -19,6 +19,7 @@ namespace PririRix.TwoForTwo
 		/// Tracks the last applied state so the animated path can tell a real change from a repeat.
 		/// </summary>
 		private bool isActive = false;
+		private Sequence colorSq;
 		private readonly Color32 activeColor = new Color32(230, 79, 98, 255);
 		private readonly Color32 deactiveColor = new Color32(167, 167, 167, 255);
 		#endregion
@@ -59,10 +60,10 @@ namespace PririRix.TwoForTwo
 				// over 0.5 s while the tile scales to 1.05 and back, ending at 1.4 s.
 				if (this.isActive != isActive)
 				{
-					var sq = DOTween.Sequence();
-					sq.Insert(0.8f, bg.DOColor(activeColor, 0.5f));
-					sq.Insert(0.8f, transform.DOScale(1.05f, 0.25f));
-					sq.Insert(1.15f, transform.DOScale(1f, 0.25f));
+					colorSq = DOTween.Sequence();
+					colorSq.Insert(0.8f, bg.DOColor(activeColor, 0.5f));
+					colorSq.Insert(0.8f, transform.DOScale(1.05f, 0.25f));
+					colorSq.Insert(1.15f, transform.DOScale(1f, 0.25f));
 				}
 				else
 				{
@@ -71,13 +72,16 @@ namespace PririRix.TwoForTwo
 			}
 			else
 			{
-				// Deactivation is applied instantly even on the animated path.
+				// Deactivation is applied instantly even on the animated path, after a pending
+				// activation is run to its end.
+				colorSq.Kill(true);
 				bg.color = deactiveColor;
 			}
 		}
 
 		private void UpdateColor(bool isActive)
 		{
+			colorSq.Kill(true);
 			if (isActive)
 			{
 				bg.color = activeColor;

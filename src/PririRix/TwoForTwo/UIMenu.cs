@@ -140,7 +140,9 @@ namespace PririRix.TwoForTwo
                 // text.
                 StartedPack_OnUpdateTime();
 
-                // Starts 216 units off to the left, then slides in to x 0 over 0.5 s.
+                // Starts 216 units off to the left, then slides in to x 0 over 0.5 s; a slide-out
+                // still running from the last OnDisable is ended first, so it cannot hide the banner.
+                startedPackRectTransform.DOKill();
                 startedPackRectTransform.anchoredPosition = new Vector2(-216, startedPackRectTransform.anchoredPosition.y);
 
                 startedPackRectTransform.gameObject.SetActive(true);

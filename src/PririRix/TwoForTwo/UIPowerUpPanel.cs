@@ -305,7 +305,7 @@ namespace PririRix.TwoForTwo
             }
             else
             {
-                x2Btn.image.color = availableBtnColor;
+                x2Btn.image.color = notAvailableBtnColor;
             }
 
             // Hammer Power Up
@@ -315,7 +315,7 @@ namespace PririRix.TwoForTwo
             }
             else
             {
-                hammerBtn.image.color = availableBtnColor;
+                hammerBtn.image.color = notAvailableBtnColor;
             }
 
             // Shuffle Power Up
@@ -325,7 +325,7 @@ namespace PririRix.TwoForTwo
             }
             else
             {
-                shuffleBtn.image.color = availableBtnColor;
+                shuffleBtn.image.color = notAvailableBtnColor;
             }
         }
 

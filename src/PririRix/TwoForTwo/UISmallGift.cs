@@ -44,6 +44,12 @@ namespace PririRix.TwoForTwo
             animSq.SetLoops(-1);
         }
 
+        // The endless wiggle is not tied to the icon, so it is ended with the button.
+        private void OnDestroy()
+        {
+            animSq.Kill();
+        }
+
         private void OnEnable()
         {
             // The views change only when the gift fires a time update; nothing is refreshed on

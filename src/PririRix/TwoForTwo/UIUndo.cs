@@ -121,16 +121,20 @@ namespace PririRix.TwoForTwo
 				
 				// The last undo is paid for with a rewarded video, so it shows the ad marker and
 				// is hidden while no video is ready.
+				bool wasOffered = stepPanel.gameObject.activeSelf && rewardedGameObject.activeSelf;
 				rewardedGameObject.SetActive(ResourceManager.Instance.Undo.Count == 1);
 
 				if (ResourceManager.Instance.Undo.Count == 1)
 				{
 					if (PublishingService.Instance.IsRewardedVideoReady())
 					{
-						// A rewarded-video impression is recorded each time UpdateState runs while
-						// the last undo is shown.
-						GameAnalytics.Instance.TrackRVImpression("UNDO");
-						DeltaDNAAnalytics.Instance.TrackRVImpression(ResourceManager.Instance, "gameplay", "undo");
+						// A rewarded-video impression is recorded when the video offer comes into
+						// view, not on every refresh while it stays shown.
+						if (!wasOffered)
+						{
+							GameAnalytics.Instance.TrackRVImpression("UNDO");
+							DeltaDNAAnalytics.Instance.TrackRVImpression(ResourceManager.Instance, "gameplay", "undo");
+						}
 
 						stepPanel.gameObject.SetActive(true);
 					}

@@ -61,6 +61,7 @@ namespace PririRix.TwoForTwo
 			// lastUse is saved as a string so the double timestamp keeps full precision; it falls
 			// back to 0 when no value is saved.
 			lastUse = Convert.ToDouble(PlayerPrefs.GetString(KeyTimeUseLastUndo, "0"));
+			totalCountUsed = PlayerPrefs.GetInt(KeyTotalCountUsed, 0);
 
 			if (Helpers.GetCurrentUnixTimestamp() - lastUse > respawnUndo && Count == 0)
 			{

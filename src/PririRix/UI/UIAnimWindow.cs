@@ -48,7 +48,7 @@ namespace PririRix.UI
             sq.Insert(0f, bgFade.DOFade(0.3f, 0.4f));
             // materialForRendering may be a shared material, so the radius change can affect other
             // Images using it.
-            sq.Insert(0f, bgFade.materialForRendering.DOFloat(7f, "_Radius", 0.4f));
+            sq.Insert(0f, bgBlur.materialForRendering.DOFloat(7f, "_Radius", 0.4f));
         }
 
         private void Hide()
@@ -62,7 +62,7 @@ namespace PririRix.UI
                 sq.Insert(0f, anim.rect.DOAnchorPos(anim.hidePos, anim.duration, false));
             }
             sq.Insert(0f, bgFade.DOFade(0f, 0.4f));
-            sq.Insert(0f, bgFade.materialForRendering.DOFloat(0f, "_Radius", 0.4f));
+            sq.Insert(0f, bgBlur.materialForRendering.DOFloat(0f, "_Radius", 0.4f));
         }
     }
 }
