@@ -293,7 +293,7 @@ namespace Assets.Scripts.Synonia.Grid
 
                     // Letters may only be generated while no letter is on the board, so at most
                     // one quest letter exists at a time.
-                    bool isNeedGenerateLetter = GetLetterOnGrid().Equals('-') ? false : true;
+                    bool isLetterOnGrid = GetLetterOnGrid().Equals('-') ? false : true;
 
                     bool starBool = false;
 
@@ -310,7 +310,7 @@ namespace Assets.Scripts.Synonia.Grid
                         }
                     }
 
-                    CreateItem(x, y, GetComponent<GridSpawner>().GenerateNextNumber(), starBool, gridItems.GetLength(1) - y + 1, beforeItems, false, !isNeedGenerateLetter);
+                    CreateItem(x, y, GetComponent<GridSpawner>().GenerateNextNumber(), starBool, gridItems.GetLength(1) - y + 1, beforeItems, false, !isLetterOnGrid);
 
                     beforeItems++;
                 }
@@ -786,8 +786,8 @@ namespace Assets.Scripts.Synonia.Grid
         {
             bool isGameOver = false;
 
-            int counter = 0;
-            int count = 0;
+            int neighbourCount = 0;
+            int differentNeighbourCount = 0;
 
             // Debug switch that makes every check report game over.
             if (_gameOverDebug) return true;
@@ -808,60 +808,60 @@ namespace Assets.Scripts.Synonia.Grid
 
                     if (i > 0)
                     {
-                        ++counter;
+                        ++neighbourCount;
 
                         if (gridItems[i - 1, j] == null)
                             return false;
 
                         if (gridItems[i - 1, j].Number != gridItems[i, j].Number)
                         {
-                            count++;
+                            differentNeighbourCount++;
                         }
                     }
 
                     if (j > 0)
                     {
-                        ++counter;
+                        ++neighbourCount;
 
                         if (gridItems[i, j - 1] == null)
                             return false;
 
                         if (gridItems[i, j - 1].Number != gridItems[i, j].Number)
                         {
-                            count++;
+                            differentNeighbourCount++;
                         }
                     }
 
                     if (i < gridItems.GetLength(0) - 1)
                     {
-                        ++counter;
+                        ++neighbourCount;
 
                         if (gridItems[i + 1, j] == null)
                             return false;
 
                         if (gridItems[i + 1, j].Number != gridItems[i, j].Number)
                         {
-                            count++;
+                            differentNeighbourCount++;
                         }
                     }
 
                     if (j < gridItems.GetLength(1) - 1)
                     {
-                        ++counter;
+                        ++neighbourCount;
 
                         if (gridItems[i, j + 1] == null)
                             return false;
 
                         if (gridItems[i, j + 1].Number != gridItems[i, j].Number)
                         {
-                            count++;
+                            differentNeighbourCount++;
                         }
                     }
 
                     // The result is overwritten on every cell, so only the last cell visited
                     // decides the return value. It is true when every neighbour of that cell
                     // differs from it, provided no empty or zero cell was met earlier.
-                    isGameOver = count == counter;
+                    isGameOver = differentNeighbourCount == neighbourCount;
                    
                 }
             }

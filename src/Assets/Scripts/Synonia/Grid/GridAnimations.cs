@@ -107,7 +107,7 @@ namespace Assets.Scripts.Synonia.Grid
             
             // The target is the world position of the cell the grid has already given this item,
             // so the grid must update GridPositionIntVector2 before raising the event.
-            Vector2 fromPosition = _gridGameObject.GetComponent<IGridEvents>().GetGridItemPositions()[fadeGridItem.GridPositionIntVector2.x, fadeGridItem.GridPositionIntVector2.y];
+            Vector2 toPosition = _gridGameObject.GetComponent<IGridEvents>().GetGridItemPositions()[fadeGridItem.GridPositionIntVector2.x, fadeGridItem.GridPositionIntVector2.y];
             int matrixDestinationY = fadeGridItem.GridPositionIntVector2.y;
 
             // Drop-in is staggered per row: with _gridItemSpeed 0.3 and beforeY 2 the piece
@@ -121,7 +121,7 @@ namespace Assets.Scripts.Synonia.Grid
                 {
                     fadeGridItem.gameObject.SetActive(true);
                 })
-                .Insert(beforeTime, fadeGridItem.transform.DOMove(fromPosition, moveTime))
+                .Insert(beforeTime, fadeGridItem.transform.DOMove(toPosition, moveTime))
                 .InsertCallback(beforeTime + moveTime - 0.2f, () =>
                 {
                     fadeGridItem.IsAvailableToMatch = true;

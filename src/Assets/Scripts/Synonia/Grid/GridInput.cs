@@ -128,14 +128,14 @@ namespace Assets.Scripts.Synonia.Grid
             // cut back.
             if (end >= 4 && start == 0)
             {
-                var temp = takenGridItemsList[takenGridItemsList.Count - 1];
-                if ((Mathf.Abs(temp.GridPositionIntVector2.x - gridItem.GridPositionIntVector2.x) <= 1 &&
-                    Mathf.Abs(temp.GridPositionIntVector2.y - gridItem.GridPositionIntVector2.y) == 0) ||
-                    (Mathf.Abs(temp.GridPositionIntVector2.x - gridItem.GridPositionIntVector2.x) == 0 &&
-                    Mathf.Abs(temp.GridPositionIntVector2.y - gridItem.GridPositionIntVector2.y) <= 1))
+                var lastItem = takenGridItemsList[takenGridItemsList.Count - 1];
+                if ((Mathf.Abs(lastItem.GridPositionIntVector2.x - gridItem.GridPositionIntVector2.x) <= 1 &&
+                    Mathf.Abs(lastItem.GridPositionIntVector2.y - gridItem.GridPositionIntVector2.y) == 0) ||
+                    (Mathf.Abs(lastItem.GridPositionIntVector2.x - gridItem.GridPositionIntVector2.x) == 0 &&
+                    Mathf.Abs(lastItem.GridPositionIntVector2.y - gridItem.GridPositionIntVector2.y) <= 1))
                 {
-                    // Passing false makes the loop-closing commit report a taken count of zero to
-                    // CheckMatch.
+                    // Passing false makes the loop-closing commit keep the first tile (index zero)
+                    // in CheckMatch.
                     PlaceAllItems(false);
                     return;
                 }
@@ -277,9 +277,9 @@ namespace Assets.Scripts.Synonia.Grid
             {
                 _linesGroupGameObject.GetComponent<LineRenderer>().SetVertexCount(2);
                 // set begin of last takenItem
-                Vector3 debugPosition = this.takenGridItemsList[takenGridItemsList.Count - 1].transform.position;
-                debugPosition.z = _lineRenderPadding.z;
-                _linesGroupGameObject.GetComponent<LineRenderer>().SetPosition(0, debugPosition);
+                Vector3 lastItemPosition = this.takenGridItemsList[takenGridItemsList.Count - 1].transform.position;
+                lastItemPosition.z = _lineRenderPadding.z;
+                _linesGroupGameObject.GetComponent<LineRenderer>().SetPosition(0, lastItemPosition);
                 // set end as screen position
                 Vector3 screenToWorldMousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 screenToWorldMousePosition.z = _lineRenderPadding.z;
@@ -390,11 +390,10 @@ namespace Assets.Scripts.Synonia.Grid
                 if (this.takenGridItemsList.Count >= 2)
                 {
                     _soundManager.PlaySound("LineDone");
-                    int takenCount = 0;
-                    // takenCount is the chain length minus one for a normal release and zero
-                    // otherwise.
+                    int stayItemId = 0;
+                    // The last tile stays on a normal release and the first one otherwise.
                     if (last)
-                        takenCount = takenGridItemsList.Count - 1;
+                        stayItemId = takenGridItemsList.Count - 1;
 
                     // This is the same total and preview rule used in FixedUpdate, recomputed here
                     // so NextNumber matches the chain being merged.
@@ -410,7 +409,7 @@ namespace Assets.Scripts.Synonia.Grid
 
                     if (gameManager.GetGameState().state == State.Tutorial)
                     {
-                        gridMatch.CheckMatch(takenGridItemsList, NextNumber, takenCount);
+                        gridMatch.CheckMatch(takenGridItemsList, NextNumber, stayItemId);
                     }
                     else
                     {
@@ -425,7 +424,7 @@ namespace Assets.Scripts.Synonia.Grid
                         {
                             if(ResourceManager.Instance.CountMoves > 0)
                             {
-                                gridMatch.CheckMatch(takenGridItemsList, NextNumber, takenCount);
+                                gridMatch.CheckMatch(takenGridItemsList, NextNumber, stayItemId);
                             }
                             else
                             {
@@ -442,7 +441,7 @@ namespace Assets.Scripts.Synonia.Grid
                             // above zero.
                             if (ResourceManager.Instance.CountdownModeTimer > 0)
                             {
-                                gridMatch.CheckMatch(takenGridItemsList, NextNumber, takenCount);
+                                gridMatch.CheckMatch(takenGridItemsList, NextNumber, stayItemId);
                             }
                             else
                             {
@@ -451,7 +450,7 @@ namespace Assets.Scripts.Synonia.Grid
                         }
                         else
                         {
-                            gridMatch.CheckMatch(takenGridItemsList, NextNumber, takenCount);
+                            gridMatch.CheckMatch(takenGridItemsList, NextNumber, stayItemId);
                         }
                     }
                 }

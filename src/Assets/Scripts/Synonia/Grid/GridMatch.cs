@@ -32,10 +32,10 @@ namespace Assets.Scripts.Synonia.Grid
         public event Action<int> OnMatchNewMaxElem;
 
         /// <summary>
-        /// Needs at least two taken tiles. removeItemId picks the tile that survives and becomes
+        /// Needs at least two taken tiles. stayItemId picks the tile that survives and becomes
         /// nextNumber; all others are removed.
         /// </summary>
-        public void CheckMatch(List<GridItem> takenGridItems, int nextNumber, int removeItemId)
+        public void CheckMatch(List<GridItem> takenGridItems, int nextNumber, int stayItemId)
         {
             if (takenGridItems.Count == 0 || takenGridItems.Count < 2)
                 return;
@@ -43,7 +43,7 @@ namespace Assets.Scripts.Synonia.Grid
 
             int i, count;
             count = takenGridItems.Count;
-            GridItem stayWhereItem = takenGridItems[removeItemId];
+            GridItem stayWhereItem = takenGridItems[stayItemId];
 
             // Listeners are notified before any tile is removed or converted, so they still see
             // the original tiles.

@@ -125,24 +125,24 @@ namespace Assets.Scripts.Synonia.Grid
                     _currentTutorialEvent];
                 IntVector2 intVector2 = tutorialEvent.StartPositionIntVector2;
 
-                Vector3 startPosxvector3 = new Vector3(-1.5f, 0,
+                Vector3 startPosVector3 = new Vector3(-1.5f, 0,
                  0);
-                Vector3 endPosxvector3 = new Vector3(1.5f, 0,
+                Vector3 endPosVector3 = new Vector3(1.5f, 0,
                  0);
-                Vector3 startVector3 = new Vector3(0.5f,
+                Vector3 offsetVector3 = new Vector3(0.5f,
                  -1, 8);
 
                 // Both ends are offset by (0.5, -1, 8), so the hand sweeps in world space from
                 // (-1, -1, 8) to (2, -1, 8).
-                startPosxvector3 +=
-                    startVector3;
-                endPosxvector3 +=
-                    startVector3;
+                startPosVector3 +=
+                    offsetVector3;
+                endPosVector3 +=
+                    offsetVector3;
 
                 if (_pointingGameObject != null)
                 {
                     _pointingGameObject.transform.position =
-                     startPosxvector3;
+                     startPosVector3;
 
                     _pointingGameObject.transform.localScale =
                      new Vector3(1.3f, 1.3f, 1.3f);
@@ -154,8 +154,8 @@ namespace Assets.Scripts.Synonia.Grid
                      .Append(_pointingGameObject.transform.DOScale(1.3f, 0))
                      .Append(_pointingGameObject.transform.DOScale(1f, 0.5f))
                      .Append(_pointingGameObject.transform.DOMove(
-                      startPosxvector3, 1f))
-                     .Append(_pointingGameObject.transform.DOMove(endPosxvector3,
+                      startPosVector3, 1f))
+                     .Append(_pointingGameObject.transform.DOMove(endPosVector3,
                      1f))
                      .SetLoops(-1);
                 }
