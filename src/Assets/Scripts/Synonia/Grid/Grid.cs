@@ -97,7 +97,7 @@ namespace Assets.Scripts.Synonia.Grid
                             if (ResourceManager.Instance.Undo.Count > 0)
                             {
                                 if (OnNeedAnimPowerUpHint != null)
-                                    OnNeedAnimPowerUpHint(4);
+                                    OnNeedAnimPowerUpHint((int)CustomHint.Undo);
                             }
                         }
                     }
@@ -302,9 +302,7 @@ namespace Assets.Scripts.Synonia.Grid
                     {
                         // Range(0,100) with <= 5 gives 6 out of 100, roughly a 6% star chance per
                         // spawned tile. Stars never spawn in the moves modes.
-                        int val = UnityEngine.Random.Range(0, 100);
-
-                        if (val <= CHANCE_GENERATION_STAR)
+                        if (UnityEngine.Random.Range(0, 100) <= CHANCE_GENERATION_STAR)
                         {
                             starBool = true;
                         }
@@ -962,9 +960,7 @@ namespace Assets.Scripts.Synonia.Grid
                 stringBuilder.Append(pair.Key + "|" + pair.Value + ";");
             }
 
-            string gridStateString = stringBuilder.ToString();
-
-            return gridStateString;
+            return stringBuilder.ToString();
         }
 
         Dictionary<string, string> GridItemsToDictionary(GridItem[,] items)

@@ -108,7 +108,6 @@ namespace Assets.Scripts.Synonia.Grid
             // The target is the world position of the cell the grid has already given this item,
             // so the grid must update GridPositionIntVector2 before raising the event.
             Vector2 toPosition = _gridGameObject.GetComponent<IGridEvents>().GetGridItemPositions()[fadeGridItem.GridPositionIntVector2.x, fadeGridItem.GridPositionIntVector2.y];
-            int matrixDestinationY = fadeGridItem.GridPositionIntVector2.y;
 
             // Drop-in is staggered per row: with _gridItemSpeed 0.3 and beforeY 2 the piece
             // appears at 0.61 s; the extra 0.01 s lets the DOScale to 1 finish first.
@@ -192,9 +191,8 @@ namespace Assets.Scripts.Synonia.Grid
             // The start row is read before the grid updates the item's position; the slide time
             // comes from the gap between the two rows.
             int matrixStartY = gridItem.GridPositionIntVector2.y;
-            int matrixEndY = endY;
             gridItem.FadeToSequence = DOTween.Sequence()
-                .Append(gridItem.transform.DOMove(endPos, GetMoveTime(matrixStartY, matrixEndY)));
+                .Append(gridItem.transform.DOMove(endPos, GetMoveTime(matrixStartY, endY)));
         } 
         #endregion
 

@@ -503,7 +503,7 @@ namespace Assets.Scripts.Synonia.Grid
         public void SetAvailableToX2PowerUp(bool isAvailable)
         {
             isAvailableToX2PowerUp = isAvailable;
-            _notAvailableGameObject.gameObject.SetActive(!isAvailable);
+            _notAvailableGameObject.SetActive(!isAvailable);
         }
 
         private void OnMouseUp()
@@ -527,7 +527,7 @@ namespace Assets.Scripts.Synonia.Grid
                 for (var i = 0; i < graphics.Length; ++i)
                 {
                     graphics[i].sprite = item.GraphicSprites[i];
-                    graphics[i].color = new Color(1, 1, 1, 1);
+                    graphics[i].color = Color.white;
                 }
             }
             else

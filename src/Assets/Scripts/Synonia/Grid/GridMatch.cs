@@ -41,8 +41,7 @@ namespace Assets.Scripts.Synonia.Grid
                 return;
             _needToChelColumns.Clear();
 
-            int i, count;
-            count = takenGridItems.Count;
+            int i;
             GridItem stayWhereItem = takenGridItems[stayItemId];
 
             // Listeners are notified before any tile is removed or converted, so they still see

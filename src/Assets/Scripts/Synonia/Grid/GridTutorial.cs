@@ -119,8 +119,6 @@ namespace Assets.Scripts.Synonia.Grid
             }
             else
             {
-                Grid grid = GetComponent<Grid>();
-
                 TutorialEvent tutorialEvent = _tutorialEventsList[
                     _currentTutorialEvent];
                 IntVector2 intVector2 = tutorialEvent.StartPositionIntVector2;
@@ -249,10 +247,10 @@ namespace Assets.Scripts.Synonia.Grid
             // target. The move limit restarts only when neither happened.
             if (_cantBe.Move == _currentMove)
             {
-                if (GetComponent<Grid>().GridItems[(int)_cantBe.Position.x,
-                 (int)_cantBe.Position.y] != null &&
-                 GetComponent<Grid>().GridItems[(int)_cantBe.Position.x,
-                 (int)_cantBe.Position.y].GetComponent<GridItem>().Number ==
+                if (GetComponent<Grid>().GridItems[_cantBe.Position.x,
+                 _cantBe.Position.y] != null &&
+                 GetComponent<Grid>().GridItems[_cantBe.Position.x,
+                 _cantBe.Position.y].GetComponent<GridItem>().Number ==
                  _cantBe.Number)
                 {
                     cantBe = true;
