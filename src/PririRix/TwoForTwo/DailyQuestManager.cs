@@ -20,7 +20,7 @@ namespace PririRix.TwoForTwo
         /// <summary>
         /// In seconds, matching the Unix timestamps it is compared with: 7200 is two hours.
         /// </summary>
-        private const double сooldown = 7200d;
+        private const double cooldown = 7200d;
         private const int bonusStars = 10;
 
         [SerializeField]
@@ -38,7 +38,7 @@ namespace PririRix.TwoForTwo
         /// <summary>
         /// Remaining wait; a reward claimed 1800 s ago leaves 7200 - 1800 = 5400 s.
         /// </summary>
-        public string PrintTime => Helpers.FormatTimeWithHours(сooldown - (Helpers.GetCurrentUnixTimestamp() - openedWordTime));
+        public string PrintTime => Helpers.FormatTimeWithHours(cooldown - (Helpers.GetCurrentUnixTimestamp() - openedWordTime));
         public int TotalCount => totalCount;
 
         private double openedWordTime;
@@ -62,7 +62,7 @@ namespace PririRix.TwoForTwo
             
             if (currWordIndex == -1) // first game
             {
-                if (openedWordTime + сooldown <= Helpers.GetCurrentUnixTimestamp())
+                if (openedWordTime + cooldown <= Helpers.GetCurrentUnixTimestamp())
                 {
                     GenerateNewWord(GenerateType.Time);
                 }
@@ -107,7 +107,7 @@ namespace PririRix.TwoForTwo
                 // GetReward starts the cooldown.
                 if (state == DailyQuestState.Timeout)
                 {
-                    if (openedWordTime + сooldown <= Helpers.GetCurrentUnixTimestamp())
+                    if (openedWordTime + cooldown <= Helpers.GetCurrentUnixTimestamp())
                     {
                         GenerateNewWord(GenerateType.Time);
                     }

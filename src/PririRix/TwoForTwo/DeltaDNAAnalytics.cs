@@ -84,8 +84,7 @@ namespace PririRix.TwoForTwo
         {
             get
             {
-                double total = Helpers.GetCurrentUnixTimestamp() - startTotalTimestamp;
-                return total;
+                return Helpers.GetCurrentUnixTimestamp() - startTotalTimestamp;
             }
         }
 
@@ -125,9 +124,6 @@ namespace PririRix.TwoForTwo
                 PlayerPrefs.SetString(KEY_GAME_COUNT, Helpers.DictIntToJson(gameCounts));
             }
 		
-            // Rounded to the nearest whole unit of Helpers.GetCurrentUnixTimestamp. For example,
-            // 12.5 rounds to 12 (banker's rounding) and 12.6 rounds to 13.
-            int totalTimePlayed = (int)Math.Round(TotalTime);
 
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","classicGame"},
@@ -154,14 +150,14 @@ namespace PririRix.TwoForTwo
         public void TrackGameplayFailed(ResourceManager rm, bool isUsedRevive)
         {
             int totalTimePlayed = (int)Math.Round(TotalTime);
-            // reviveCount is 3 - rm.Undo.Count. With one undo left it reports 2, and with none
-            // left it reports 3.
+            // reviveCount is MAX_UNDO_COUNT - rm.Undo.Count. With one undo left it reports 2, and
+            // with none left it reports 3.
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","classicGame"},
 		        {"missionID",gameCounts[rm.CurrentGameMode.ToString()].ToString()},
 		        {"missionName",gameCounts[rm.CurrentGameMode.ToString()].ToString()},
 		        {"failType",(isUsedRevive ? "revive" : "without revive")},
-		        {"reviveCount", (3 - rm.Undo.Count)},
+		        {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
@@ -189,7 +185,7 @@ namespace PririRix.TwoForTwo
 		        {"missionType","classicGame"},
 		        {"missionID",gameCounts[rm.CurrentGameMode.ToString()].ToString()},
 		        {"missionName",gameCounts[rm.CurrentGameMode.ToString()].ToString()},
-	            {"reviveCount", (3 - rm.Undo.Count)},
+	            {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                  {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
@@ -214,8 +210,6 @@ namespace PririRix.TwoForTwo
         /// </summary>
         public void TrackStartWordChallenge(ResourceManager rm, int wordLevel, string wordName, DailyQuestManager.GenerateType unlockType)
         {
-            int totalTimePlayed = (int)Math.Round(TotalTime);
-
             // Any GenerateType other than Time or RV is reported as "time".
             string unlockTypeStr = "time";
             switch (unlockType)
@@ -264,7 +258,7 @@ namespace PririRix.TwoForTwo
 		        {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"panelSize", GetAnalyticPanelSize(rm.CurrentGameMode)},
-                {"reviveCount", (3 - rm.Undo.Count)},
+                {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"skinName",rm.Skins.CurrentSkin.Name},
 		        {"userXP",rm.BestScores[rm.CurrentGameMode.ToString()]},
 		        {"userScore",rm.CurrentScore},
@@ -300,8 +294,6 @@ namespace PririRix.TwoForTwo
         /// </summary>
         public void TrackMissionStart(ResourceManager rm, int missionNum, string description, MissionsManager.UnlockType unlockType)
         {
-            int totalTimePlayed = (int)Math.Round(TotalTime);
-
             // Any UnlockType other than Linear or Skipped is reported as "linear".
             string unlockTypeStr = "linear";
             switch (unlockType)
@@ -376,7 +368,7 @@ namespace PririRix.TwoForTwo
                 {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
                 {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
-                {"reviveCount", (3 - rm.Undo.Count)},
+                {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"skinName",rm.Skins.CurrentSkin.Name},
 		        {"userXP",rm.BestScores[rm.CurrentGameMode.ToString()]},
 		        {"userScore",rm.CurrentScore},
@@ -410,9 +402,7 @@ namespace PririRix.TwoForTwo
         /// </summary>
         public void TrackStartChallenge(ResourceManager rm, int challengeId)
         {
-            int totalTimePlayed = (int)Math.Round(TotalTime);
-
-            int challengeIdStr = challengeId + 1;
+            int levelNumber = challengeId + 1;
             string difficulty = string.Empty;
             // The difficulty tier comes from the zero-based id. Ids 0 to 14 are easy, 15 to 29
             // medium, and 30 and up hard. For example, id 14 is "Level 15", easy, and id 15 is
@@ -432,11 +422,11 @@ namespace PririRix.TwoForTwo
 
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","challenges"},
-		        {"missionID","Level " + challengeIdStr},
-		        {"missionName","Level " + challengeIdStr},
+		        {"missionID","Level " + levelNumber},
+		        {"missionName","Level " + levelNumber},
 		        {"begin",true},
 		        {"difficulty", difficulty},
-		        {"gameChallengeLevel",challengeIdStr},
+		        {"gameChallengeLevel",levelNumber},
 		        {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
@@ -458,7 +448,7 @@ namespace PririRix.TwoForTwo
         {
             int totalTimePlayed = (int)Math.Round(TotalTime);
 
-            int challengeIdStr = challengeId + 1;
+            int levelNumber = challengeId + 1;
             string difficulty = string.Empty;
             if (challengeId < 15)
             {
@@ -475,14 +465,14 @@ namespace PririRix.TwoForTwo
 
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","challenges"},
-		        {"missionID","Level " + challengeIdStr},
-		        {"missionName","Level " + challengeIdStr},
+		        {"missionID","Level " + levelNumber},
+		        {"missionName","Level " + levelNumber},
 		        {"difficulty", difficulty},
-                {"gameChallengeLevel",challengeIdStr},
+                {"gameChallengeLevel",levelNumber},
                 {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
                 {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
-                {"reviveCount", (3 - rm.Undo.Count)},
+                {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"skinName",rm.Skins.CurrentSkin.Name},
 		        {"userXP",rm.BestScores[rm.CurrentGameMode.ToString()]},
 		        {"userScore",rm.CurrentScore},
@@ -519,7 +509,7 @@ namespace PririRix.TwoForTwo
         {
             int totalTimePlayed = (int)Math.Round(TotalTime);
 
-            int challengeIdStr = challengeId + 1;
+            int levelNumber = challengeId + 1;
             string difficulty = string.Empty;
             if (challengeId < 15)
             {
@@ -536,11 +526,11 @@ namespace PririRix.TwoForTwo
 
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","challenges"},
-		        {"missionID","Level " + challengeIdStr},
-		        {"missionName","Level " + challengeIdStr},
+		        {"missionID","Level " + levelNumber},
+		        {"missionName","Level " + levelNumber},
 		        {"difficulty", difficulty},
-                {"gameChallengeLevel",challengeIdStr},
-                {"reviveCount",(3 - rm.Undo.Count)},
+                {"gameChallengeLevel",levelNumber},
+                {"reviveCount",(UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
 		        {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
@@ -560,14 +550,14 @@ namespace PririRix.TwoForTwo
         }
 
         /// <summary>
-        /// A lost challenge. failType follows isUsedRevive, and reviveCount is 3 - rm.Undo.Count as
-        /// in the classic loss.
+        /// A lost challenge. failType follows isUsedRevive, and reviveCount is MAX_UNDO_COUNT -
+        /// rm.Undo.Count as in the classic loss.
         /// </summary>
         public void TrackChallengeFailed(ResourceManager rm, int challengeId, bool isUsedRevive)
         {
             int totalTimePlayed = (int)Math.Round(TotalTime);
 
-            int challengeIdStr = challengeId + 1;
+            int levelNumber = challengeId + 1;
             string difficulty = string.Empty;
             if (challengeId < 15)
             {
@@ -584,12 +574,12 @@ namespace PririRix.TwoForTwo
 
             IDictionary<string, object> parameters = new Dictionary<string, object>{
 		        {"missionType","challenges"},
-		        {"missionID","Level " + challengeIdStr},
-		        {"missionName","Level " + challengeIdStr},
+		        {"missionID","Level " + levelNumber},
+		        {"missionName","Level " + levelNumber},
 		        {"difficulty", difficulty},
-                {"gameChallengeLevel",challengeIdStr},
+                {"gameChallengeLevel",levelNumber},
 		        {"failType",(isUsedRevive ? "revive" : "without revive")},
-                {"reviveCount", (3 - rm.Undo.Count)},
+                {"reviveCount", (UndoManager.MAX_UNDO_COUNT - rm.Undo.Count)},
                 {"gameCount", gameCounts[rm.CurrentGameMode.ToString()]},
 		        {"gameMode",GetAnalyticNameOfGameMode(rm.CurrentGameMode)},
 		        {"panelSize",GetAnalyticPanelSize(rm.CurrentGameMode)},
@@ -819,10 +809,10 @@ namespace PririRix.TwoForTwo
 		        {"missionID",gameCounts[GameMode.m5x5.ToString()].ToString()},
             };
 
-            Dictionary<string, object>[] productsSpent = new Dictionary<string, object>[] { TransactionHelper.CreateVirtualCurrency(receiveCoins) };
-            Dictionary<string, object> product_received_obj = TransactionHelper.CreateProduct(null, null, productsSpent);
-            Dictionary<string, object>[] productsReceived = new Dictionary<string, object>[] { TransactionHelper.CreateItem(1, spentItemName, spentItemType) };
-            Dictionary<string, object> product_spent_obj = TransactionHelper.CreateProduct(productsReceived, null, null);
+            Dictionary<string, object>[] productsReceived = new Dictionary<string, object>[] { TransactionHelper.CreateVirtualCurrency(receiveCoins) };
+            Dictionary<string, object> product_received_obj = TransactionHelper.CreateProduct(null, null, productsReceived);
+            Dictionary<string, object>[] productsSpent = new Dictionary<string, object>[] { TransactionHelper.CreateItem(1, spentItemName, spentItemType) };
+            Dictionary<string, object> product_spent_obj = TransactionHelper.CreateProduct(productsSpent, null, null);
 
             parameters.Add("productsReceived", product_received_obj);
             parameters.Add("productsSpent", product_spent_obj);

@@ -81,7 +81,7 @@ namespace PririRix.TwoForTwo
     }
 
     /// <summary>
-    /// Passed to missions as an int; the hammer mission waits for 1.
+    /// Passed to missions as an int; the hammer mission waits for HammerPowerUp.
     /// </summary>
     public enum MissionsTypeBoosters
     {

@@ -55,7 +55,7 @@ namespace PririRix.TwoForTwo
 				countdownModeTimer = PlayerPrefs.GetInt(OLD_COUNTDOWN_MODE_TIMER, 0);
 				countMoves = PlayerPrefs.GetInt(OLD_COUNT_MOVES_MODE, 0);
 				// A missing undo count starts at 3 in both the old and new formats.
-				countUndo = PlayerPrefs.GetInt(OLD_COUNT_UNDO, 3);
+				countUndo = PlayerPrefs.GetInt(OLD_COUNT_UNDO, UndoManager.MAX_UNDO_COUNT);
 				isFinishedGame = PlayerPrefs.GetInt(OLD_IS_FINISHED_GAME, 0) == 1 ? true : false;
 				score = PlayerPrefs.GetInt(OLD_SCORE, 0);
 
@@ -203,7 +203,7 @@ namespace PririRix.TwoForTwo
 
 			countdownModeTimer = PlayerPrefs.GetInt(enviromentName + "_countdownModeTimer", 0);
 			countMoves = PlayerPrefs.GetInt(enviromentName + "_countMoves", 0);
-			countUndo = PlayerPrefs.GetInt(enviromentName + "_countUndo", 3);
+			countUndo = PlayerPrefs.GetInt(enviromentName + "_countUndo", UndoManager.MAX_UNDO_COUNT);
 			isFinishedGame = PlayerPrefs.GetInt(enviromentName + "_isFinishedGame", 0) == 1 ? true : false;
 			score = PlayerPrefs.GetInt(enviromentName + "_score", 0);
 		}

@@ -17,7 +17,7 @@ namespace PririRix.TwoForTwo
         /// <summary>
         /// Twelve hours in seconds, 43200.
         /// </summary>
-        private const double сooldown = (60 * 60 * 12);
+        private const double cooldown = (60 * 60 * 12);
 
         private double lastUse;
 
@@ -48,7 +48,7 @@ namespace PririRix.TwoForTwo
         {
             get
             {
-                return Helpers.FormatTimeWithHours(сooldown - (Helpers.GetCurrentUnixTimestamp() - lastUse));
+                return Helpers.FormatTimeWithHours(cooldown - (Helpers.GetCurrentUnixTimestamp() - lastUse));
             }
         }
 
@@ -56,12 +56,12 @@ namespace PririRix.TwoForTwo
         {
             // This goes negative once the gift is available; a use 13 hours ago gives 43200 -
             // 46800 = -3600.
-            get { return сooldown - (Helpers.GetCurrentUnixTimestamp() - lastUse); }
+            get { return cooldown - (Helpers.GetCurrentUnixTimestamp() - lastUse); }
         }
 
         public DateTime RestoreTimeGift
         {
-            get { return Helpers.UnixTimeStampToDateTime(lastUse + сooldown); }
+            get { return Helpers.UnixTimeStampToDateTime(lastUse + cooldown); }
         }
 
         #endregion
@@ -72,10 +72,10 @@ namespace PririRix.TwoForTwo
         {
             // With no saved value, the default puts the last use 10 seconds past a full cooldown,
             // so a first-time player can claim the gift at once. It is saved back as a string.
-            lastUse = Convert.ToDouble(PlayerPrefs.GetString(KeyGiftUseTime, (Helpers.GetCurrentUnixTimestamp() - сooldown - 10).ToString()));
+            lastUse = Convert.ToDouble(PlayerPrefs.GetString(KeyGiftUseTime, (Helpers.GetCurrentUnixTimestamp() - cooldown - 10).ToString()));
             PlayerPrefs.SetString(KeyGiftUseTime, lastUse.ToString());
             // The comparison is strict, so the gift is not available at exactly 43200 seconds.
-            isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > сooldown;
+            isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > cooldown;
             StartCoroutine(Time());
         }
 
@@ -88,7 +88,7 @@ namespace PririRix.TwoForTwo
             lastUse = Helpers.GetCurrentUnixTimestamp();
             PlayerPrefs.SetString(KeyGiftUseTime, lastUse.ToString());
             receivedStars = firstGiftStars;
-            isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > сooldown;
+            isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > cooldown;
                 
             DeltaDNAAnalytics.Instance.TrackReceiveCoins(ResourceManager.Instance, givenStars, "Reward for daily gift", "reward");
 
@@ -106,7 +106,7 @@ namespace PririRix.TwoForTwo
         {
             // isAvailable is not set here; the coroutine picks up the change within about one
             // second.
-            lastUse = Helpers.GetCurrentUnixTimestamp() - сooldown - 10;
+            lastUse = Helpers.GetCurrentUnixTimestamp() - cooldown - 10;
             PlayerPrefs.SetString(KeyGiftUseTime, lastUse.ToString());
         }
         
@@ -114,7 +114,7 @@ namespace PririRix.TwoForTwo
         {
             while (true)
             {
-                isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > сooldown;
+                isAvailable = (Helpers.GetCurrentUnixTimestamp() - lastUse) > cooldown;
                 if (OnUpdateTime != null)
                     OnUpdateTime();
                 // Real-time wait, so the check keeps running even when Time.timeScale is zero.

@@ -31,15 +31,15 @@ namespace PririRix.TwoForTwo
             if (IsAvailable)
             {
                 // The "null" default marks that no mission has been saved yet.
-                var tempMission = PlayerPrefs.GetString(KeyCurrentMission, "null");
+                var savedMissionJson = PlayerPrefs.GetString(KeyCurrentMission, "null");
                 
-                if (tempMission.Equals("null"))
+                if (savedMissionJson.Equals("null"))
                 {
                     GenerateNewMission(UnlockType.Linear);
                 }
                 else
                 {
-                    CurrentMission.FromJson(tempMission);
+                    CurrentMission.FromJson(savedMissionJson);
                 }
             }
 
@@ -58,9 +58,7 @@ namespace PririRix.TwoForTwo
             }
             else
             {
-                var tempMissionId = CurrentMission.Id;
-                
-                CurrentMission.Generate(tempMissionId + 1);
+                CurrentMission.Generate(CurrentMission.Id + 1);
             }
             
             GameAnalytics.Instance.TrackMissionStart(CurrentMission.Id);
@@ -157,7 +155,7 @@ namespace PririRix.TwoForTwo
 
                     else if (CurrentMission.Type == MissionType.UseHammerPowerUp)
                     {
-                        if (variable == 1)
+                        if (variable == (int)MissionsTypeBoosters.HammerPowerUp)
                         {
                             CurrentMission.UpdateData(CurrentMission.Current + 1);
                         
@@ -180,7 +178,7 @@ namespace PririRix.TwoForTwo
                 case MissionTypeVerification.PlayGameMode:
                     if (CurrentMission.Type == MissionType.Play3x3Mode)
                     {
-                        if (variable == 2)
+                        if (variable == (int)Assets.Scripts.Synonia.GameMode.m3x3)
                         {
                             CurrentMission.UpdateData(CurrentMission.Current + 1);
                         
@@ -222,14 +220,14 @@ namespace PririRix.TwoForTwo
             GenerateNewMission(UnlockType.Linear);
         }
         
-        private void CurrentMission_OnCompleted(Mission obj)
+        private void CurrentMission_OnCompleted(Mission mission)
         {
-            GameAnalytics.Instance.TrackMissionComplete(obj.Id);
+            GameAnalytics.Instance.TrackMissionComplete(mission.Id);
 
             var currentMission = ResourceManager.Instance.Mission.CurrentMission;
             
             // Uses Id + 1 to match the 1-based number sent at mission start.
-            DeltaDNAAnalytics.Instance.TrackMissionComplete(ResourceManager.Instance, obj.Id + 1, currentMission.EngDescription, currentMission.Reward);
+            DeltaDNAAnalytics.Instance.TrackMissionComplete(ResourceManager.Instance, mission.Id + 1, currentMission.EngDescription, currentMission.Reward);
         }
     }
 }

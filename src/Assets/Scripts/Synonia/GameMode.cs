@@ -2,7 +2,7 @@ namespace Assets.Scripts.Synonia
 {
     /// <summary>
     /// The names build PlayerPrefs and dictionary keys, and the values are stored in the scene, so
-    /// neither may change. Missions rely on m3x3 being 2.
+    /// neither may change.
     /// </summary>
     public enum GameMode
     {
