@@ -42,7 +42,6 @@ namespace PririRix.TwoForTwo
             // 3, and ids 0 and 15 both show 1.
             text.SetText((id + 1 - (id / 15 * 15)).ToString());
 
-            this.uiChallenges = uiChallenges;
             // Every button starts as NotActive, so the caller must call SetState afterwards to
             // mark it active or current.
             SetState(UIChallenges.UIChallengeState.NotActive);

@@ -93,7 +93,7 @@ namespace PririRix.TwoForTwo
             }
         }
 
-        private void DailyQuestManager_OnOpenedWord(string obj)
+        private void DailyQuestManager_OnOpenedWord(string word)
         {
         }
 

@@ -53,7 +53,7 @@ namespace PririRix.TwoForTwo
         /// <summary>
         /// Any state change hides the particles, whichever state is entered.
         /// </summary>
-        private void GameManager_OnChangeGameState(StateEntity arg1, StateEntity arg2)
+        private void GameManager_OnChangeGameState(StateEntity current, StateEntity prev)
         {
             particles.gameObject.SetActive(false);
         }

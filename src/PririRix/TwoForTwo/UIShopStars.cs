@@ -253,9 +253,9 @@ namespace PririRix.TwoForTwo
 			}
 		}
 
-		public void SetClickSource(string v)
+		public void SetClickSource(string source)
 		{
-			clickSource = v;
+			clickSource = source;
 		}
 	}
 }

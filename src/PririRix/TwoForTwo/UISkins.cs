@@ -87,12 +87,12 @@ namespace PririRix.TwoForTwo
 
                 for (int i = 0; i < rm.Skins.Count; i++)
                 {
-                    GameObject obj = Instantiate(cellTemplate.gameObject);
-                    UISkinCell cell = obj.GetComponent<UISkinCell>();
+                    GameObject cellObject = Instantiate(cellTemplate.gameObject);
+                    UISkinCell cell = cellObject.GetComponent<UISkinCell>();
                     cell.Set(this, rm.Skins.GetSkinByIndex(i));
                     // Passing false keeps the cell's local layout values instead of preserving its
                     // world position under the content transform.
-                    obj.transform.SetParent(content, false);
+                    cellObject.transform.SetParent(content, false);
                     cells.Add(cell);
                 }
             }

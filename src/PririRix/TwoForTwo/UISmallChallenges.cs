@@ -187,18 +187,18 @@ namespace PririRix.TwoForTwo
                 task.SetText(ResourceManager.Instance.Challenges.CurrentChallenge.Description);
             }
 
-            int sectionId = ResourceManager.Instance.Challenges.CurrentChallengeId;
+            int challengeId = ResourceManager.Instance.Challenges.CurrentChallengeId;
             string levelLang = string.Empty;
 
 
             // Challenge ids below 15 are easy, 15 to 29 medium, and 30 and above hard.
-            if (sectionId < 15)
+            if (challengeId < 15)
             {
                 levelLang = "ChallengeEasy";
             }
             else
             {
-                if (sectionId < 30)
+                if (challengeId < 30)
                 {
                     levelLang = "ChallengeMedium";
                 }
@@ -210,10 +210,10 @@ namespace PririRix.TwoForTwo
 
             string level = Lang.LangManager.Instance.Get(levelLang);
             // The in-section id is zero-based, so the first level reads as level 1.
-            string option = level + " " + Lang.LangManager.Instance.Get("ChallengeLevel") + " " +
+            string fullName = level + " " + Lang.LangManager.Instance.Get("ChallengeLevel") + " " +
                             (ResourceManager.Instance.Challenges.CurrentChallengeIdInSection + 1);
 
-            title.SetText(option.ToUpper());
+            title.SetText(fullName.ToUpper());
         }
     }
 }

@@ -122,7 +122,7 @@ namespace PririRix.TwoForTwo
             }
         }
 
-        private void DailyQuestManager_OnOpenedLetter(int obj)
+        private void DailyQuestManager_OnOpenedLetter(int openLetters)
         {
             text.text = rm.DailyQuest.GetOpenLettersCount() + " / 5";
             Sequence sq = DOTween.Sequence();

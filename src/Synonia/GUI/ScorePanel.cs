@@ -102,9 +102,9 @@ namespace Synonia.GUI
             }
         }
 
-        private void GameManager_OnChangeGameState(StateEntity arg1, StateEntity arg2)
+        private void GameManager_OnChangeGameState(StateEntity newEntity, StateEntity prevEntity)
         {
-            if (arg1.state == State.LoaderGrid)
+            if (newEntity.state == State.LoaderGrid)
             {
                 _currentSoceNumberGameObject.GetComponent<Text>().text = ResourceManager.Instance.CurrentScore.ToString();
                 _bestSoceNumberGameObject.GetComponent<Text>().text = ResourceManager.Instance.BestScore.ToString();
@@ -163,8 +163,7 @@ namespace Synonia.GUI
                 return;
             }
 
-            Color mainColor = ResourceManager.Instance.Skins.CurrentSkin.GetTemplateItem(gridItem.Number).MainColor;
-            nextScoreText.color = mainColor;
+            nextScoreText.color = ResourceManager.Instance.Skins.CurrentSkin.GetTemplateItem(gridItem.Number).MainColor;
             _lastScore = nextScore;
             _lastCount = count;
         }
@@ -196,9 +195,8 @@ namespace Synonia.GUI
         /// </summary>
         private int GetScoreFor(GridItem gridItem, int count)
         {
-            int score = (int)Mathf.Round(gridItem.Number * Mathf.Pow(2, Mathf.FloorToInt(Mathf.Log(count, 2))) *
+            return (int)Mathf.Round(gridItem.Number * Mathf.Pow(2, Mathf.FloorToInt(Mathf.Log(count, 2))) *
                      (1 + Mathf.FloorToInt(Mathf.Log(count, 2) - 1)));
-            return score;
         }
 
         private void ZoomPlusAnimation(RectTransform rectTransform, float scale)

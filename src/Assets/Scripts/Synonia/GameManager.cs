@@ -176,20 +176,20 @@ namespace Assets.Scripts.Synonia
             }
             else
             {
-                bool isSavedEnvironment = false;
+                bool isFinishedEnvironment = false;
 
                 if (ResourceManager.Instance.CurrentGameMode == GameMode.challenges)
                 {
-                    isSavedEnvironment = GameEnvironmentManager.IsFinishedEnviroment(ResourceManager.Instance.CurrentGameMode, ResourceManager.Instance.Challenges.CurrentChallengeId.ToString());
+                    isFinishedEnvironment = GameEnvironmentManager.IsFinishedEnviroment(ResourceManager.Instance.CurrentGameMode, ResourceManager.Instance.Challenges.CurrentChallengeId.ToString());
                 }
                 else
                 {
-                    isSavedEnvironment = GameEnvironmentManager.IsFinishedEnviroment(ResourceManager.Instance.CurrentGameMode, string.Empty);
+                    isFinishedEnvironment = GameEnvironmentManager.IsFinishedEnviroment(ResourceManager.Instance.CurrentGameMode, string.Empty);
                 }
 
                 // If the saved board for this mode (or this challenge id) is already finished, the
                 // player is sent to the menu instead of resuming a board that has ended.
-                if (isSavedEnvironment)
+                if (isFinishedEnvironment)
                 {
                     ResetToMainMenu();
                 }
@@ -779,8 +779,7 @@ namespace Assets.Scripts.Synonia
         {
             // Re-applies the front entry. Since it equals gsQueue[0], the history is unchanged and
             // only the state and listeners are refreshed.
-            StateEntity currState = this.gsQueue[0];
-            SetGameState(currState);
+            SetGameState(this.gsQueue[0]);
         }
 
         public StateEntity GetPrevGameState()

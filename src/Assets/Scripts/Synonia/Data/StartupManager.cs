@@ -43,14 +43,14 @@ namespace Assets.Scripts.Synonia.Data
 
         void OnEnable ()
         {
-            ResourceManager.Instance.Mission.CurrentMission.OnNewGenerated += ResourceManager_OnNewGenerated;
+            ResourceManager.Instance.Mission.CurrentMission.OnNewGenerated += Mission_OnNewGenerated;
         }
 
         void OnDisable ()
         {
             // On shutdown the manager may already be destroyed, so unsubscribing is skipped.
             if (!ResourceManager.IsNull) {
-                ResourceManager.Instance.Mission.CurrentMission.OnNewGenerated -= ResourceManager_OnNewGenerated;
+                ResourceManager.Instance.Mission.CurrentMission.OnNewGenerated -= Mission_OnNewGenerated;
             }
         }
 
@@ -136,7 +136,7 @@ namespace Assets.Scripts.Synonia.Data
             uiShowObject.GameObject.GetComponent<RectTransform> ().DOAnchorPos (uiShowObject.StartPositionVector3, 1f).SetEase (Ease.Linear, 2);
         }
 
-        void ResourceManager_OnNewGenerated (Mission mission)
+        void Mission_OnNewGenerated (Mission mission)
         {
             if (mission.Id == 0) {
                 // Mission 0 is the first mission. Element 5 is pushed back to its offscreen spot
