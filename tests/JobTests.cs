@@ -13,12 +13,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// One short run of each job of the game (jobs.md §1), started where the player starts it.
+    /// One short run of each job of the game, started where the player starts it.
     /// </summary>
     public class JobTests : GameTest
     {
         [Fact]
-        public void J01_LaunchShowsTheLogoThenOffersTheSavedBoard()
+        public void LaunchShowsTheLogoThenOffersTheSavedBoard()
         {
             string launch = Launch(new Dictionary<string, object>
             {
@@ -36,7 +36,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J02_FirstLaunchTeachesOnTheLessonBoardThenStartsAGame()
+        public void FirstLaunchTeachesOnTheLessonBoardThenStartsAGame()
         {
             Launch();
             string lesson = Screen();
@@ -58,7 +58,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J03_TwoEqualNeighboursMergeIntoTheirSum()
+        public void TwoEqualNeighboursMergeIntoTheirSum()
         {
             NewClassicGame();
             Assert.Equal(2, Cell(0, 0));
@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J04_AGameModeIsPickedFromTheModesWindow()
+        public void AGameModeIsPickedFromTheModesWindow()
         {
             Launch(Returning());
             Press("UIMenu.ClickGameModes");
@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J05_ABoardSurvivesARestartAndIsOfferedByTheLoader()
+        public void ABoardSurvivesARestartAndIsOfferedByTheLoader()
         {
             NewClassicGame();
             Run("touch " + Pair());
@@ -104,7 +104,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J06_AJammedBoardEndsTheGame()
+        public void AJammedBoardEndsTheGame()
         {
             ContinueBoard(Jammed);
             Run("tap 2,2");
@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J07_ARewardedVideoRevivesOnAShuffledBoard()
+        public void ARewardedVideoRevivesOnAShuffledBoard()
         {
             ContinueBoard(Jammed);
             Run("tap 2,2");
@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J08_TheNoMoreMovesPopupContinuesAfterAShuffle()
+        public void TheNoMoreMovesPopupContinuesAfterAShuffle()
         {
             ContinueBoard(Jammed, more: ("STARS", 50));
             Run("tap 2,2");
@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J09_UndoBringsBackTheBoardBeforeTheMove()
+        public void UndoBringsBackTheBoardBeforeTheMove()
         {
             NewClassicGame();
             string before = Numbers();
@@ -164,7 +164,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_X2DoublesTheTappedTile()
+        public void X2DoublesTheTappedTile()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
             Press("UIPowerUpPanel.ClickX2PowerUp");
@@ -178,7 +178,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J11_TheHammerRemovesTheTappedTile()
+        public void TheHammerRemovesTheTappedTile()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
             Press("UIPowerUpPanel.ClickHammerPowerUp");
@@ -191,7 +191,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J12_ShuffleSortsTheSmallTiles()
+        public void ShuffleSortsTheSmallTiles()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32", more: ("STARS", 100));
 
@@ -202,7 +202,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_AnIdleNearlyJammedBoardPulsesTheUndoButton()
+        public void AnIdleNearlyJammedBoardPulsesTheUndoButton()
         {
             ContinueBoard("2 2 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32");
             Transform undoPanel = PartOf<UIUndo>("stepPanel").transform;
@@ -211,7 +211,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_PauseLeadsHomeWithTheGameSaved()
+        public void PauseLeadsHomeWithTheGameSaved()
         {
             NewClassicGame();
             Press("UIController.ChangeStateToPauseInGame");
@@ -225,7 +225,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_SettingsSignOutOfGameServices()
+        public void SettingsSignOutOfGameServices()
         {
             Launch(Returning());
             Press("UIMenu.ClickSettingsButton");
@@ -239,7 +239,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_TheMenuShowsTheBestTileAndTheLeaderboards()
+        public void TheMenuShowsTheBestTileAndTheLeaderboards()
         {
             Launch(Returning(("BEST_CELL_NUM_m5x5", 256)));
             Assert.Contains("256", Screen());
@@ -250,7 +250,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_APaidSkinIsBoughtAndWorn()
+        public void APaidSkinIsBoughtAndWorn()
         {
             Launch(Returning());
             Press("UIMenu.ClickShopButton");
@@ -264,7 +264,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_StarsAreBoughtOnlyWhenTheStorePays()
+        public void StarsAreBoughtOnlyWhenTheStorePays()
         {
             Launch(Returning());
             Press("UIMenu.ClickCoinButton");
@@ -279,7 +279,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J19_RemovedAdsStopTheInterstitials()
+        public void RemovedAdsStopTheInterstitials()
         {
             Launch(Returning());
             Press("UIMenu.BuyRemoveAds");
@@ -293,7 +293,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_ARestoreWithNothingToRestoreSaysSo()
+        public void ARestoreWithNothingToRestoreSaysSo()
         {
             Launch(Returning());
             Press("UIMenu.ClickSettingsButton");
@@ -305,7 +305,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_TheStarterPackIsOfferedAndBought()
+        public void TheStarterPackIsOfferedAndBought()
         {
             Launch(Returning(("SP_CREATED_TIME", Helpers.GetCurrentUnixTimestamp() - 3500)));
             Press("UIMenu.ClickPlayGame");
@@ -319,7 +319,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_AMenuVideoGivesStars()
+        public void AMenuVideoGivesStars()
         {
             Launch(Returning());
             Assert.Contains("ad rewarded", Press("UIMenu.ClickRewardedAd"));
@@ -327,7 +327,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_TheDailyGiftGivesThirtyStars()
+        public void TheDailyGiftGivesThirtyStars()
         {
             Launch(Returning(("GIFT_USE_TIME", Helpers.GetCurrentUnixTimestamp() - 13 * 3600)));
             Press("UITopLeftAreaInMenu.Click");
@@ -343,7 +343,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_TheLastQuestLetterOpensTheWordAndItsReward()
+        public void TheLastQuestLetterOpensTheWordAndItsReward()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 2'E 2 8 16 32",
                 more: new (string, object)[] { ("DQ_CURRENT_WORD_INDEX", 0), ("DQ_WORD_STATUS", "11110"), ("DQ_OPENED_WORD_TIME", "0") });
@@ -358,7 +358,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J25_ACompletedMissionIsClaimed()
+        public void ACompletedMissionIsClaimed()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 4 4 8 16 32",
                 more: new (string, object)[] { ("BEST_CELL_NUM_m5x5", 128), ("M_CURR_MISSION", Mission(0, 19)) });
@@ -376,7 +376,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J26_TheFirstChallengeIsWonAndOpensTheNext()
+        public void TheFirstChallengeIsWonAndOpensTheNext()
         {
             Launch(Returning());
             Press("UIMenu.ClickChallenges");
@@ -398,7 +398,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J27_ReachingA512PaysStars()
+        public void ReachingA512PaysStars()
         {
             ContinueBoard("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 64 / 256 256 8 16 32");
 
@@ -415,7 +415,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J28_AGameOverAt512AsksForARating()
+        public void AGameOverAt512AsksForARating()
         {
             ContinueBoard(Jammed.Replace("2 4 2 4 2 / 4", "512 4 2 4 2 / 4"));
             Run("tap 2,2");
@@ -430,7 +430,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J29_TheGameOverScreenshotIsShared()
+        public void TheGameOverScreenshotIsShared()
         {
             ContinueBoard(Jammed, more: ("m4x4_state0", BoardJson("2 4 2 4 / 4 2 4 2 / 2 4 2 4 / 4 2 4 2")));
             Run("tap 2,2");
@@ -453,14 +453,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J30_MoreAppsOpensTheAppShelf()
+        public void MoreAppsOpensTheAppShelf()
         {
             Launch(Returning());
             Assert.Contains("ad appshelf", Press("UIController.OnMoreAppsButtonClicked"));
         }
 
         [Fact]
-        public void J31_BackPausesAndResumesAGame()
+        public void BackPausesAndResumesAGame()
         {
             NewClassicGame();
             Run("back");
@@ -470,7 +470,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J32_AReturnToTheAppShowsTheSessionAdAndRestartsTheClock()
+        public void AReturnToTheAppShowsTheSessionAdAndRestartsTheClock()
         {
             Launch(Returning());
             Run("pause");
@@ -482,7 +482,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J33_TheDeveloperPanelOpensAfterTenTapsAndDoublesTheTiles()
+        public void TheDeveloperPanelOpensAfterTenTapsAndDoublesTheTiles()
         {
             NewClassicGame();
             string before = Numbers();
@@ -498,7 +498,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J34_AnalyticsCountTheGamesOfAMode()
+        public void AnalyticsCountTheGamesOfAMode()
         {
             NewClassicGame();
             AnalyticsService analytics = PSDKMgr.Instance.GetAnalyticsService();
@@ -513,7 +513,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J35_TheSavedBoardHistoryKeepsTheThreeNewest()
+        public void TheSavedBoardHistoryKeepsTheThreeNewest()
         {
             Launch(Returning());
             GameEnvironmentManager environment = new GameEnvironmentManager(GameMode.m3x3);
@@ -532,7 +532,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J36_AMessagePopupAsksBeforeARestartAndNoKeepsTheGame()
+        public void AMessagePopupAsksBeforeARestartAndNoKeepsTheGame()
         {
             NewClassicGame();
             Press("UIController.ShowRestartGameConfirmPopup");
