@@ -18,7 +18,7 @@ namespace Game.Tests
         [Fact]
         public void EachMergeTakesAMoveAndTheLastMoveEndsTheGameWithoutARevive()
         {
-            ContinueBoard(Board, GameMode.moves30, more: new[] { ("moves30_countMoves", (object)2), PackSeen });
+            ContinueBoard(Board, GameMode.moves30, more: new[] { ("moves30_countMoves", 2), PackSeen });
 
             Run("touch 0,0 1,0");
             Assert.Contains("moves: 1", Screen());
@@ -34,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void AChainReleasedWithNoMoveLeftIsNotMergedAndEndsTheGame()
         {
-            ContinueBoard(Board, GameMode.moves60, more: new[] { ("moves60_countMoves", (object)0), PackSeen });
+            ContinueBoard(Board, GameMode.moves60, more: new[] { ("moves60_countMoves", 0), PackSeen });
 
             Run("touch 0,0 1,0");
 
@@ -45,7 +45,7 @@ namespace Game.Tests
         [Fact]
         public void TheClockStartsAtTheFirstMergeRunsOnlyInPlayAndEndsTheGameAtZero()
         {
-            ContinueBoard(Board, GameMode.sec60, more: new[] { ("sec60_countdownModeTimer", (object)5), PackSeen });
+            ContinueBoard(Board, GameMode.sec60, more: new[] { ("sec60_countdownModeTimer", 5), PackSeen });
             Run("wait 2");
             Assert.Equal(5, Rm.CountdownModeTimer);
 
@@ -67,7 +67,7 @@ namespace Game.Tests
         [Fact]
         public void TheStarShopStopsTheClockUntilItCloses()
         {
-            ContinueBoard(Board, GameMode.sec60, more: new[] { ("sec60_countdownModeTimer", (object)30), PackSeen });
+            ContinueBoard(Board, GameMode.sec60, more: new[] { ("sec60_countdownModeTimer", 30), PackSeen });
             Run("touch 0,0 1,0");
 
             Press("UITopStarsPanel.ClickStars");
@@ -83,7 +83,7 @@ namespace Game.Tests
         [Fact]
         public void AChainReleasedWithNoSecondLeftIsNotMergedAndEndsTheGame()
         {
-            ContinueBoard(Board, GameMode.sec120, more: new[] { ("sec120_countdownModeTimer", (object)0), PackSeen });
+            ContinueBoard(Board, GameMode.sec120, more: new[] { ("sec120_countdownModeTimer", 0), PackSeen });
 
             Run("touch 0,0 1,0");
 

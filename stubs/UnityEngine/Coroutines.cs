@@ -166,8 +166,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                bool go = endOfFrame ? co.EndOfFrame : Ready(co);
-                if (go)
+                if (endOfFrame ? co.EndOfFrame : Ready(co))
                 {
                     co.EndOfFrame = false;
                     Advance(co);
